@@ -1,0 +1,11 @@
+namespace App
+{
+	/// <summary>
+	/// Game difficulty setting.
+	/// </summary>
+	public enum Difficulty
+	{
+		Normal,
+		Hard
+	}
+}

@@ -1,0 +1,27 @@
+using Microsoft.Xna.Framework.Content;
+
+namespace App
+{
+    /// <summary>
+    /// Font content set built from the "font_fuv" and "font0_dds" names with the large capacity.
+    /// </summary>
+    internal class FontContent : ba
+    {
+        public static FontContent Instance
+        {
+            get { return instance; }
+        }
+
+        public FontContent()
+            : base("font_fuv", "font0_dds", Capacities.LargeCapacity)
+        {
+        }
+        
+        override protected void UnloadResources(bool flag)
+        {
+            base.wr(flag);
+        }
+
+        private static FontContent instance = new FontContent();
+    }
+}

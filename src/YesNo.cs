@@ -1,0 +1,11 @@
+namespace App
+{
+	public enum YesNo
+	{
+		/// <summary>
+		/// Yes is 0, so default(YesNo) is Yes.
+		/// </summary>
+		Yes = 0,
+		No = 1
+	}
+}
