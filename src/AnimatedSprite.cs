@@ -18,6 +18,11 @@ namespace App
             get { return components; }
         }
 
+        ActorNode IGameObject.Components
+        {
+            get { return components; }
+        }
+
         public int CurrentMotion
         {
             get { return currentMotion; }
@@ -94,8 +99,8 @@ namespace App
                                 // index to match.
                                 string key = keyPrefix + id + "_" + spriteIndex;
 
-                                motions[id].ul(directory + fileName, key);
-                                motions[id].apx = center;
+                                motions[id].LoadFace(directory + fileName, key);
+                                motions[id].Origin = center;
                                 ++spriteIndex;
                             }
                             else if (child.Name.ToLower() == "pattern")
@@ -107,7 +112,7 @@ namespace App
                                     {
                                         int patInfoId = int.Parse(setElement.Attributes.GetNamedItem("pattern").Value);
                                         int delay = int.Parse(setElement.Attributes.GetNamedItem("delay").Value);
-                                        motions[id].um(keyPrefix + id + "_" + patInfoId, delay);
+                                        motions[id].AddLine(keyPrefix + id + "_" + patInfoId, delay);
                                     }
                                 }
                             }
@@ -152,7 +157,7 @@ namespace App
             currentMotion = id;
             if (motions.ContainsKey(id) == true)
             {
-                motions[id].un(0);
+                motions[id].SeekLine(0);
             }
         }
 
@@ -163,36 +168,36 @@ namespace App
                 return;
             }
 
-            motions[currentMotion].uo(1);
+            motions[currentMotion].Advance(1);
 
             if (isVisible == true)
             {
                 Vector3 drawPosition = position;
 
                 ChipSprite motion = motions[currentMotion];
-                string textureName = motion.up();
+                string textureName = motion.CurrentLine();
                 CachedTexture texture = TextureCache.GetTexture(textureName);
 
                 // A zero center means the image is centred horizontally and anchored 12 pixels
                 // above its bottom edge.
-                if (motion.apx == Vector2.Zero)
+                if (motion.Origin == Vector2.Zero)
                 {
                     // The texture is used here before the null check below, so a missing texture
                     // throws at this line.
-                    drawPosition.X -= (texture.aqh / 2f);
-                    drawPosition.Y -= (texture.aqi - 12);
+                    drawPosition.X -= (texture.Width2 / 2f);
+                    drawPosition.Y -= (texture.Height2 - 12);
                 }
                 else
                 {
-                    drawPosition.X -= motion.apx.X;
-                    drawPosition.Y -= motion.apx.Y;
+                    drawPosition.X -= motion.Origin.X;
+                    drawPosition.Y -= motion.Origin.Y;
                 }
 
                 if (texture != null)
                 {
                     // Without a current battle the scale is 1.
-                    float scale = BattleScene.Current != null ? BattleScene.Current.View.apc : 1.0f;
-                    SpriteRenderer.apu.ss(layer, drawPosition.X, drawPosition.Y, drawPosition.Z, scale, tint, textureName);
+                    float scale = BattleScene.Current != null ? BattleScene.Current.View.Zoom : 1.0f;
+                    SpriteRenderer.Instance.AddTextScaled(layer, drawPosition.X, drawPosition.Y, drawPosition.Z, scale, tint, textureName);
                 }
             }
         }

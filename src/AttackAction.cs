@@ -61,7 +61,7 @@ namespace App
 						ms_tSelectedFace = faceSelect.BestMove();
 
 						BattleScene.Current.View.ScrollTo( ms_tSelectedFace.Destination );
-						BattleScene.Current.View.SetScrollSpeed( BattleScene.MaxSpeed );
+						BattleScene.Current.View.SetTargetZoom( BattleScene.MaxSpeed );
 						m_pMyUnit.State.Position = ms_tSelectedFace.Destination;
 						m_pMyUnit.State.Facing = ms_tSelectedFace.Direction;
 
@@ -76,18 +76,18 @@ namespace App
 					break;
 				case EncounterState.Check:
 					// 選択結果
-					if( ms_tSelectedFace.Kind == MoveSearch.MoveKind.Attack )
+					if( ms_tSelectedFace.Kind == MoveOption.StepKind.Advance )
 					{
 						Components5.Attach( new UnitInfoPanel( m_pMyUnit.State, UnitInfoPanel.PanelSide.Left ), 0 );
 						m_State = EncounterState.Fight;
 
 						m_count = 0;
-						MoveRangeOverlay pFinalScroll = new MoveRangeOverlay( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.Jump, MoveRangeOverlay.Faction.Red );
+						MoveRangeOverlay pFinalScroll = new MoveRangeOverlay( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.Jump, MoveRangeOverlay.Faction.Enemy );
 						Components5.Attach( pFinalScroll, 0 );
 					}
 					else
 					{
-						m_pMyUnit.State.ApplyHit( Unit.HitKind.Waited );
+						m_pMyUnit.State.ApplyHit( Unit.HitKind.Critical );
 						this.Dispose();
 						return;
 					}
@@ -105,7 +105,7 @@ namespace App
 						pDelete.Dispose();
 
 						// 取得
-						UnitEntity pOpenEnemy = BattleScene.Current.FindUnitAt( new TilePosition( ms_tSelectedFace.Target.X, ms_tSelectedFace.Target.Y, BattleScene.Current.Map.GetAltitude( ms_tSelectedFace.Target ) ) );
+						UnitEntity pOpenEnemy = BattleScene.Current.FindUnitAt( new TilePosition( ms_tSelectedFace.Target.X, ms_tSelectedFace.Target.Y, BattleScene.Current.Map.ExitCost( ms_tSelectedFace.Target ) ) );
 						int sourceDirection = CombatMath.CalculateDamage( pOpenEnemy.State, m_pMyUnit.State );
 						pOpenEnemy.State.TakeDamage( sourceDirection );
 
@@ -126,7 +126,7 @@ namespace App
 						if( ++m_count >= 60 )
 						{
 							m_State = EncounterState.Prepare;
-							m_pMyUnit.State.ApplyHit( Unit.HitKind.Attacked );
+							m_pMyUnit.State.ApplyHit( Unit.HitKind.Normal );
 							this.Dispose();
 							return;
 						}
@@ -141,8 +141,8 @@ namespace App
 		void AllMapUpdate()
 		{
 			BattleScene.Current.View.ScrollTo( m_pMyUnit.State.Position );
-			BattleScene.Current.View.SetScrollSpeed( BattleScene.BaseSpeed );
-			MoveRangeOverlay pDispTargetCommand = new MoveRangeOverlay( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.MoveRange, MoveRangeOverlay.Faction.Blue );
+			BattleScene.Current.View.SetTargetZoom( BattleScene.BaseSpeed );
+			MoveRangeOverlay pDispTargetCommand = new MoveRangeOverlay( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.MoveRange, MoveRangeOverlay.Faction.Ally );
 			Components5.Attach( pDispTargetCommand, 0 );
 		}
 	}

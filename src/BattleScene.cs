@@ -48,6 +48,7 @@ namespace App
 
 		public static BattleScene Current { get { return sQ; } set { sQ = value; } }
 		public ActorNode Components21 { get { return mC; } }
+		ActorNode IGameObject.Components { get { return mC; } }
 		public SceneNode RootNode { get { return mX; } }
 		SceneNode IScene.Root { get { return mX; } }
 
@@ -169,7 +170,7 @@ namespace App
 
 			foreach(UnitEntity unit in mUnits)
 			{
-				image.WriteLine("{0}:UT{1}:{2}", new object[] { unit.State.Stats.Name, unit.State.Charge, unit.State.IsBlocked ? "Moved" : "" });
+				image.WriteLine("{0}:UT{1}:{2}", new object[] { unit.State.Stats.label, unit.State.Charge, unit.State.IsBlocked ? "Moved" : "" });
 			}
 		}
 
@@ -218,19 +219,19 @@ namespace App
 			AdvanceUnits(nextTotalTurn);
 
 			// After sorting, index 0 is the ready unit with the highest charge, with ties broken
-			// by the lower Stats.Index.
+			// by the lower Stats.id.
 			mActionList.Sort(new UnitOrder());
 
 			if (mActionList.Count <= 0)
 				mMode = Phase.Restart; 
 
 			UnitAction action;
-			// Stats.Index is used as an index into mUnits, so it has to equal the unit's position
+			// Stats.id is used as an index into mUnits, so it has to equal the unit's position
 			// in the loaded list.
-			switch (mActionList[0].Stats.Role)
+			switch (mActionList[0].Stats.moveKind)
 			{
-			case YesNo.Attacker: action = new AttackAction(mUnits[mActionList[0].Stats.Index]); break;
-			default: action = new MoveAction(mUnits[mActionList[0].Stats.Index]); break;
+			case YesNo.Attacker: action = new AttackAction(mUnits[mActionList[0].Stats.id]); break;
+			default: action = new MoveAction(mUnits[mActionList[0].Stats.id]); break;
 			}
 			this.Components21.Attach(action, Layers.ActionLayer);
 
@@ -285,11 +286,11 @@ namespace App
 		{
 			Vector2 pos = new Vector2(64f, 256f);
 			Color color = Color.White;
-			TextRenderer.Instance.DrawString(ref pos, ref color, "Congratulations!!");
+			TextRenderer.Instance.QueueText(ref pos, ref color, "Congratulations!!");
 
 			if ((++mModeTotal) >= 120)
 			{
-				SceneManager.Instance.ChangeScene(SoundCue.Title);
+				SceneManager.Instance.Request(SoundCue.Title);
 			}
 		}
 
@@ -297,17 +298,17 @@ namespace App
 		{
 			Vector2 pos = new Vector2(64f, 256f);
 			Color color = Color.Red;
-			TextRenderer.Instance.DrawString(ref pos, ref color, "Mission failed");
+			TextRenderer.Instance.QueueText(ref pos, ref color, "Mission failed");
 
 			if ((++mModeTotal) >= 120)
 			{
-				SceneManager.Instance.ChangeScene(SoundCue.Title);
+				SceneManager.Instance.Request(SoundCue.Title);
 			}
 		}
 
 		public virtual void DeviceReset(GraphicsDevice graphicsDevice)
 		{
-			SpriteRenderer.Instance.Draw(DrawLayer.Background, 0f, 0f, 0f, Color.White, "BackGround");
+			SpriteRenderer.Instance.AddText(DrawLayer.Background, 0f, 0f, 0f, Color.White, "BackGround");
 			mMap.ProjectChips();
 		}
 
@@ -356,7 +357,7 @@ namespace App
 
 			foreach(UnitEntity unit in mUnits)
 			{
-				if (unit.State.Stats.Side == Difficulty.敵 && !unit.State.IsDefeated())
+				if (unit.State.Stats.side == Difficulty.敵 && !unit.State.IsDefeated())
 				{
 					ret = false;
 				}
@@ -374,7 +375,7 @@ namespace App
 
 			foreach (UnitEntity unit in mUnits)
 			{
-				if (unit.State.Stats.Side == Difficulty.味方 && !unit.State.IsDefeated()) ret = false;
+				if (unit.State.Stats.side == Difficulty.味方 && !unit.State.IsDefeated()) ret = false;
 			}
 
 			return ret;

@@ -39,6 +39,7 @@ namespace App
 		private float mCameraTargetZoom = 1.0f;
 
 		public ActorNode Components2 { get { return mC; } }
+		ActorNode IGameObject.Components { get { return mC; } }
 
 		public Vector3Data Focus { get { return mCameraPos; } set { mCameraPos = value; } }
 
@@ -81,6 +82,14 @@ namespace App
 		public void SetTargetZoom(float zoom)
 		{
 			mCameraTargetZoom = zoom;
+		}
+
+		/// <summary>
+		/// 指定タイルをカメラの目標座標にする
+		/// </summary>
+		public void ScrollTo(TilePosition pos)
+		{
+			mCameraTargetPos = new Vector3Data(pos);
 		}
 
 		/// <summary>

@@ -122,8 +122,8 @@ namespace App
 		public virtual void Update()
 		{
 			// Re-projected every frame so the sprite follows map and camera changes.
-			Vector3 temp = BattleScene.Current.Map.ToWorld(pos_);
-			BattleScene.Current.View.ToScreen(ref temp);
+			Vector3 temp = BattleScene.Current.Map.ToWorldPosition(pos_);
+			BattleScene.Current.View.ApplyTo(ref temp);
 			ani.Position = temp;
 		}
 	}

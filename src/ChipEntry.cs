@@ -12,6 +12,16 @@ namespace App
 		}
 		ChipSprite m_Script;
 
+		/// <summary>
+		/// チップの厚さ (高さの段数)
+		/// </summary>
+		public int Height
+		{
+			get { return m_Height; }
+			set { m_Height = value; }
+		}
+		int m_Height;
+
 		public ChipEntry()
 		{
 			m_Script = new ChipSprite();

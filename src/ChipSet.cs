@@ -17,6 +17,7 @@ namespace App
 
 		private ActorNode mC;
 		public ActorNode Components3 { get { return mC; } }
+		ActorNode IGameObject.Components { get { return mC; } }
 
 		/// <summary>
 		/// チップ検索用
@@ -28,7 +29,7 @@ namespace App
 		/// </summary>
 		public ChipSprite GetSprite(int map_id)
 		{
-			return mChipList[map_id].mImages;
+			return mChipList[map_id].Script;
 		}
 
 		/// <summary>
@@ -36,7 +37,7 @@ namespace App
 		/// </summary>
 		public int GetHeight(int map_id)
 		{
-			return mChipList[map_id].mHeight;
+			return mChipList[map_id].Height;
 		}
 
 
@@ -66,7 +67,7 @@ namespace App
 						int height = int.Parse(element.Attributes.GetNamedItem("height").Value);
 
 						mChipList.Add(id, new ChipEntry());
-						mChipList[id].mHeight = height;
+						mChipList[id].Height = height;
 
 						int counter = 0;
 
@@ -78,11 +79,11 @@ namespace App
 								string name = child.Attributes.GetNamedItem("filename").Value;
 
 								string sprite = "CHIP" + id + "_" + counter;
-								mChipList[id].mImages.オン("Chips\\" + name, sprite);
+								mChipList[id].Script.LoadFace("Chips\\" + name, sprite);
 
 								// The origin rises by height times HeightStep, for example height
 								// 2 gives 24/2 + 8 = 20.
-								mChipList[id].mImages.初期座標 = new Vector2(TileWidth / 2, TileHeight / 2 + height * HeightStep);
+								mChipList[id].Script.Origin = new Vector2(TileWidth / 2, TileHeight / 2 + height * HeightStep);
 								counter++;
 							}
 							else if (child.Name == "Pattern")
@@ -94,7 +95,7 @@ namespace App
 										int pattern = int.Parse(set.Attributes.GetNamedItem("pattern").Value);
 										int time = int.Parse(set.Attributes.GetNamedItem("delay").Value);
 										string sprite = "CHIP" + id + "_" + pattern;
-										mChipList[id].mImages.パターン登録(sprite, time);
+										mChipList[id].Script.AddLine(sprite, time);
 									}
 								}
 							}
@@ -141,7 +142,7 @@ namespace App
 		{
 			foreach (KeyValuePair<int, ChipEntry> chip in mChipList)
 			{
-				chip.Value.mImages.アニメーション設定(1);
+				chip.Value.Script.Advance(1);
 			}
 		}
 	}

@@ -62,6 +62,15 @@ namespace App
 			}
 		}
 		
+	 	///<summary>メニューの状態取得</summary>
+		public MenuPhase Phase
+		{
+			get
+			{
+				return phase_;
+			}
+		}
+		
 		public CommandMenu(UnitEntity p)
 		{
 			cont_ = new ActorNode(this);
@@ -142,23 +151,23 @@ namespace App
 			temp = ((temp==3)?0:temp)*2;
 			Vector2 position = new Vector2(64,128);
 			Color color = Color.White;
-			float dif = GameFontLoader.Default.LineHeight;
-			TextRenderer.Instance.DrawString(ref position, ref color, "攻撃");
+			float dif = FontContent.Instance.LineHeight;
+			TextRenderer.Instance.QueueText(ref position, ref color, "攻撃");
 			position.Y += dif;
-			TextRenderer.Instance.DrawString(ref position, ref color, "待機");
+			TextRenderer.Instance.QueueText(ref position, ref color, "待機");
 			position.Y += dif;
-			TextRenderer.Instance.DrawString(ref position, ref color, "チェイン");
+			TextRenderer.Instance.QueueText(ref position, ref color, "チェイン");
 			position.Y += dif;
-			TextRenderer.Instance.DrawString(ref position, ref color, "スキル");
+			TextRenderer.Instance.QueueText(ref position, ref color, "スキル");
 			position.Y += dif;
-			TextRenderer.Instance.DrawString(ref position, ref color, "アイテム");
+			TextRenderer.Instance.QueueText(ref position, ref color, "アイテム");
 			position.Y += dif;
 			
 			// The cursor sits 32 pixels left of the list at x 64, and its row is ptr times the
 			// line height below the top at y 128, matching the text rows above.
-			Vector2 v2 = new Vector2(temp+64-32,128 + ptr * GameFontLoader.Default.LineHeight);
+			Vector2 v2 = new Vector2(temp+64-32,128 + ptr * FontContent.Instance.LineHeight);
 			Color color2 = Color.Yellow;
-			TextRenderer.Instance.DrawString(ref v2, ref color2, "ｒァ");
+			TextRenderer.Instance.QueueText(ref v2, ref color2, "ｒァ");
 			
 		}
 	}

@@ -70,11 +70,11 @@ namespace App
 		{
 			// Tile coordinates go to world space and then to screen space each frame, so the
 			// number follows camera movement.
-			Vector3 temp = BattleScene.Current.Map.ToWorld(new Vector3Data(mob));
-			BattleScene.Current.View.ToScreen(ref temp);
+			Vector3 temp = BattleScene.Current.Map.ToWorldPosition(new Vector3Data(mob));
+			BattleScene.Current.View.ApplyTo(ref temp);
 			Vector2 position = new Vector2(temp.X,temp.Y);
 			Color c = Color.White;
-			TextRenderer.Instance.DrawString(ref position, ref c, gap.ToString());
+			TextRenderer.Instance.QueueText(ref position, ref c, gap.ToString());
 			// Lifetime check comes after drawing, so the number is shown on the last frame before
 			// Dispose.
 			if((time+=1) >= 60)

@@ -9,6 +9,7 @@ namespace App
 	class NullDrawable : IGameObject, IDisposable
 	{
 		public ActorNode Components24 { get; private set; }
+		ActorNode IGameObject.Components { get { return Components24; } }
 
 		/// <summary>
 		/// インスタンス設定
@@ -120,6 +121,20 @@ namespace App
 				return m_Height;
 			}
 		}
+		public int Width
+		{
+			get
+			{
+				return m_Width;
+			}
+		}
+		public int Height
+		{
+			get
+			{
+				return m_Height;
+			}
+		}
 		#endregion
 		#region アクセサ
 		/// <summary>
@@ -131,7 +146,7 @@ namespace App
 			m_Path = pass;
 			// Opens the bitmap through System.Drawing only to read its size; the GPU texture is
 			// loaded from the same path later.
-			System.Drawing.Bitmap t = new System.Drawing.Bitmap( pass );
+			System.Drawing.Bitmap t = new System.Drawing.Bitmap( new System.IO.MemoryStream( System.IO.File.ReadAllBytes( pass ) ) );
 			m_Width = t.Width;
 			m_Height = t.Height;
 			t.Dispose();
@@ -194,6 +209,14 @@ namespace App
 				m_Target = null;
 				m_Texture = null;	// ゼツダイあんしん
 			}
+		}
+
+		/// <summary>
+		/// MainGame.Draw が開いているスプライトバッチに描く
+		/// </summary>
+		public void Draw( ref Microsoft.Xna.Framework.Vector2 pos, float depth, ref Microsoft.Xna.Framework.Vector2 origin, ref Microsoft.Xna.Framework.Vector2 scaling, float rotation, ref Microsoft.Xna.Framework.Graphics.Color color )
+		{
+			MainGame.Instance.SpriteBatch.Draw( Texture, pos, null, color, rotation, origin, scaling, SpriteEffects.None, depth );
 		}
 		#endregion
 	}

@@ -6,6 +6,8 @@ namespace App
 	public enum Difficulty
 	{
 		Normal,
-		Hard
+		Hard,
+		味方 = Normal,	// 味方陣営
+		敵 = Hard		// 敵陣営
 	}
 }

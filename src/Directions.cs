@@ -28,6 +28,14 @@ namespace App
 		}
 
 		/// <summary>
+		/// タイル間の距離 (X と Y の差の絶対値の和)
+		/// </summary>
+		public static int Distance(TilePosition a, TilePosition b)
+		{
+			return Math.Abs(a.X - b.X) + Math.Abs(a.Y - b.Y);
+		}
+
+		/// <summary>
 		/// 移動差分を求める
 		/// </summary>
 		public static TilePosition GetDirection(int dir)

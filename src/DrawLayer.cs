@@ -35,6 +35,10 @@ namespace App
 		Set96 = 96,
 		Set112 = 112,
 		Set128 = 128,
-		Wide256 = 256
+		Wide256 = 256,
+		Background = 16,
+		Chip = 32,
+		Face = 32,
+		qp = 48
 	}
 }

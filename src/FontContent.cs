@@ -5,7 +5,7 @@ namespace App
     /// <summary>
     /// Font content set built from the "font_fuv" and "font0_dds" names with the large capacity.
     /// </summary>
-    internal class FontContent : ba
+    internal class FontContent : BitmapFont
     {
         public static FontContent Instance
         {
@@ -17,9 +17,9 @@ namespace App
         {
         }
         
-        override protected void UnloadResources(bool flag)
+        override protected void DisposeChildren(bool flag)
         {
-            base.wr(flag);
+            base.DisposeChildren(flag);
         }
 
         private static FontContent instance = new FontContent();

@@ -77,7 +77,7 @@ namespace App
         public GameMap(string _pass, string _TileSetFilePassSetting)
         {
             // TileSetの読み込み.
-            chipLibrary = new ChipLibrary(_TileSetFilePassSetting);
+            chipLibrary = new ChipsetMap(_TileSetFilePassSetting);
 
             //地形データを読み込むため、XMLドキュメントを作成する
             XmlDocument MapDoc = new XmlDocument();
@@ -133,7 +133,7 @@ namespace App
                                     MenuItem tile = new MenuItem();
                                     // The chip id is used as a direct index into the library, so
                                     // an unknown id throws.
-                                    tile.Depth = chipLibrary.Chips[int.Parse(chipMember.Attributes.GetNamedItem("id").Value)];
+                                    tile.Depth = chipLibrary.Map[int.Parse(chipMember.Attributes.GetNamedItem("id").Value)];
                                     tile.Index = int.Parse(chipMember.Attributes.GetNamedItem("height").Value);
 
                                     // フラグ(乗れるか、通れるか)の判断
@@ -224,7 +224,7 @@ namespace App
             foreach (MenuItem chip in tile.MenuItems)
             {
                 //チップの高さを加える
-                int calced = chip.Index + chipSet.GetChip(chip.Depth).Height;
+                int calced = chip.Index + chipSet.GetHeight(chip.Depth);
 
                 // Only ridable chips count, and the tallest one wins, so a tall chip that cannot
                 // be stood on does not raise the standing height.
@@ -265,7 +265,7 @@ namespace App
                             //座標取る Y座標->高さ 注意Z座標->視点方向（X座標 + Y座標）
                             Vector3 pos = BattleScene.Current.Map.ToWorldPosition(new Vector2((float)x, (float)y), chip.Index);
 
-                            BattleScene.Current.View.Transform(ref pos);
+                            BattleScene.Current.View.ApplyTo(ref pos);
                             fc_Draw(chip, ref pos);
 
                         }
@@ -276,13 +276,13 @@ namespace App
 
         private void fc_Draw(MenuItem chip, ref Vector3 pos)
         {
-            chipSet.GetChip(chip.Depth).Sprite.Draw(ref pos);
+            chipSet.GetSprite(chip.Depth).DrawLine(ref pos);
         }
 
         /// <summary>
         /// チップセットライブラリ
         /// </summary>
-        private ChipLibrary chipLibrary;
+        private ChipsetMap chipLibrary;
 
         /// <summary>
         /// チップセット

@@ -1,7 +1,6 @@
 using System;
 
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -38,6 +37,12 @@ namespace App
             set { graphics.PreferredBackBufferHeight = value; }
         }
 
+        public bool IsFullScreen
+        {
+            get { return graphics.IsFullScreen; }
+            set { graphics.IsFullScreen = value; }
+        }
+
         public MainGame()
             : base()
         {
@@ -56,18 +61,18 @@ namespace App
         {
             // Attach order sets the update layer for each object; the ItemSizes level is the slot
             // it is kept in, so changing a level can change the order updates run in.
-            SceneManager.apn.apr.Attach(CanvasScene.Instance, ItemSizes.Level8);
-            SceneManager.apn.apr.Attach(SpriteRenderer.apu, ItemSizes.Level7);
-            SceneManager.apn.apr.Attach(Player.Instance, ItemSizes.Level2);
-            SceneManager.apn.apr.Attach(KeyboardInput.Instance, ItemSizes.Level6);
-            SceneManager.apn.apr.Attach(PerformanceMonitor.Instance, ItemSizes.Level20);
+            SceneManager.Instance.Disposables.Attach(CanvasScene.Instance, ItemSizes.Level8);
+            SceneManager.Instance.Disposables.Attach(SpriteRenderer.Instance, ItemSizes.Level7);
+            SceneManager.Instance.Disposables.Attach(Player.Instance, ItemSizes.Level2);
+            SceneManager.Instance.Disposables.Attach(KeyboardInput.Instance, ItemSizes.Level6);
+            SceneManager.Instance.Disposables.Attach(PerformanceMonitor.Instance, ItemSizes.Level20);
 
             // These four form the content tree that LoadGraphicsContent loads and DrawTree draws,
             // in this order.
-            SceneManager.apn.aps.nf(CanvasScene.Instance);
-            SceneManager.apn.aps.nf(MenuScene.Instance);
-            SceneManager.apn.aps.nf(FontContent.Instance);
-            SceneManager.apn.aps.nf(Player.Instance);
+            SceneManager.Instance.Updaters.AttachOwner(CanvasScene.Instance);
+            SceneManager.Instance.Updaters.AttachOwner(MenuScene.Instance);
+            SceneManager.Instance.Updaters.AttachOwner(FontContent.Instance);
+            SceneManager.Instance.Updaters.AttachOwner(Player.Instance);
 
             SimpleTexShader.Instance.LoadEffect(content);
 
@@ -83,7 +88,7 @@ namespace App
         protected override void LoadGraphicsContent(bool loadAllContent)
         {
             TextureCache.SetDevice(graphics.GraphicsDevice);
-            SceneManager.apn.aps.LoadContentTree(graphics.GraphicsDevice);
+            SceneManager.Instance.Updaters.LoadContentTree(graphics.GraphicsDevice);
         }
 
         /// <summary>
@@ -91,7 +96,7 @@ namespace App
         /// </summary>
         protected override void UnloadGraphicsContent(bool unloadAllContent)
         {
-            SceneManager.apn.aps.UnloadContentTree();
+            SceneManager.Instance.Updaters.UnloadContentTree();
             TextureCache.ClearDevice();
 
             if (unloadAllContent)
@@ -102,7 +107,7 @@ namespace App
 
         protected override void Update(GameTime gameTime)
         {
-            SceneManager.apn.apr.UpdateAll();
+            SceneManager.Instance.Disposables.UpdateAll();
 
             base.Update(gameTime);
         }
@@ -113,16 +118,16 @@ namespace App
         /// </summary>
         protected override void Draw(GameTime gameTime)
         {
-            graphics.GraphicsDevice.SetRenderTarget(0, CanvasScene.Instance.RenderTargets.are.aqf);
-            SceneManager.apn.aps.DrawTree(graphics.GraphicsDevice);
+            graphics.GraphicsDevice.SetRenderTarget(0, CanvasScene.Instance.RenderTargets.Canvas.RenderTarget);
+            SceneManager.Instance.Updaters.DrawTree(graphics.GraphicsDevice);
 
             // FrontToBack sorts queued sprites by layer depth, so a higher depth draws over a
             // lower one.
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.FrontToBack, SaveStateMode.None);
-            SpriteRenderer.apu.sn(graphics.GraphicsDevice);
+            SpriteRenderer.Instance.DrawAll(graphics.GraphicsDevice);
             spriteBatch.End();
 
-            TextRenderer.apk.rp(graphics.GraphicsDevice);
+            TextRenderer.Instance.FlushDrawQueue(graphics.GraphicsDevice);
             // The target must be resolved before the back buffer is bound, or the canvas would
             // show the previous frame.
             graphics.GraphicsDevice.ResolveRenderTarget(0);

@@ -59,13 +59,13 @@ namespace App
 			Components18.Attach(TextRenderer.Instance, 0);
 			// Font and text renderer are registered with the overlay target here; Unload detaches
 			// them, so the two must stay paired.
-			CanvasScene.Instance.RenderTargets.Overlay.AttachOwner(GameFontLoader.Default);
+			CanvasScene.Instance.RenderTargets.Overlay.AttachOwner(FontContent.Instance);
 			CanvasScene.Instance.RenderTargets.Overlay.AttachOwner(TextRenderer.Instance);
 			// Textures acquired here under these keys are released in Dispose; MessageWindow and
 			// Update look them up by the same keys.
 			TextureCache.Acquire("System\\back.png","BackGround");
 			TextureCache.Acquire("System\\meswin.png","MessageWindow");
-			Components18.Attach(new NamedSprite("vip",4), 1);
+			Components18.Attach(new FaceSprite("vip",4), 1);
 			Components18.Attach(new MessageWindow(), 1);
 		}
 		
@@ -100,7 +100,7 @@ namespace App
 		{
 			if(b==true)
 			{
-				CanvasScene.Instance.RenderTargets.Overlay.DetachOwner(GameFontLoader.Default);
+				CanvasScene.Instance.RenderTargets.Overlay.DetachOwner(FontContent.Instance);
 				CanvasScene.Instance.RenderTargets.Overlay.DetachOwner(TextRenderer.Instance);
 				UiRoot.Unload();
 			}
@@ -129,7 +129,7 @@ namespace App
     				SceneManager.Instance.Request(SoundCue.Cue0);
     				return;
     			}
-    			NamedSprite bg = Components18.FindComponent<NamedSprite>();
+    			FaceSprite bg = Components18.FindComponent<FaceSprite>();
     			MessageWindow mw = Components18.FindComponent<MessageWindow>();
     			// Stage follows the press count, so the window shows its second message from the
     			// first press on.
@@ -139,13 +139,13 @@ namespace App
     			 	// The original sprite is disposed and replaced with a new one on the same slot
     			 	// with a different second argument.
     			 	bg.Dispose();
-    			 	Components18.Attach(new NamedSprite("vip",0), 1);
+    			 	Components18.Attach(new FaceSprite("vip",0), 1);
 	   			}
     		}
 			// The grey fill is on layer 0 and the background on 16, so the background draws over
 			// the fill.
-			SpriteRenderer.Instance.Fill(DrawLayer.Offset0, new Color(160, 160, 160));
-			SpriteRenderer.Instance.DrawTexture(DrawLayer.Offset16, 0f, 0f, 0f, Color.White, "BackGround");
+			SpriteRenderer.Instance.AddSprite(DrawLayer.Offset0, new Color(160, 160, 160));
+			SpriteRenderer.Instance.AddText(DrawLayer.Offset16, 0f, 0f, 0f, Color.White, "BackGround");
         }
         
         public virtual void DeviceReset(GraphicsDevice graphicsDevice)

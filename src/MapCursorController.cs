@@ -28,6 +28,11 @@ namespace App
             get { return components; }
         }
 
+        ActorNode IGameObject.Components
+        {
+            get { return components; }
+        }
+
         public bool IsVisible
         {
             get { return isVisible; }
@@ -45,7 +50,7 @@ namespace App
         }
 
         /// <summary>
-        /// The distance is compared with Directions.lx from the origin tile, and the cursor starts
+        /// The distance is compared with Directions.Distance from the origin tile, and the cursor starts
         /// on the origin.
         /// </summary>
         public MapCursorController(UnitEntity unit, TilePosition position, int distance, TargetMode targetMode)
@@ -114,10 +119,10 @@ namespace App
             }
 
             // The cursor is clamped to the map bounds after moving, so it never leaves the map.
-            cursor.X = Math.Max(0, Math.Min(cursor.X, (BattleScene.Current.Map.anf - 1)));
-            cursor.Y = Math.Max(0, Math.Min(cursor.Y, (BattleScene.Current.Map.ang - 1)));
+            cursor.X = Math.Max(0, Math.Min(cursor.X, (BattleScene.Current.Map.Width - 1)));
+            cursor.Y = Math.Max(0, Math.Min(cursor.Y, (BattleScene.Current.Map.Height - 1)));
 
-            BattleScene.Current.View.os(cursor);
+            BattleScene.Current.View.ScrollTo(cursor);
 
             // The panel is replaced only when the unit under the cursor changes, and removed when
             // no unit is there.
@@ -162,7 +167,7 @@ namespace App
 
             // Picking needs the tile to be strictly closer than the distance; with distance 3, a
             // tile 3 away cannot be picked.
-            if (Directions.lx(cursor, origin) < distance && KeyboardInput.XPressed)
+            if (Directions.Distance(cursor, origin) < distance && KeyboardInput.XPressed)
             {
                 bool flag = false;
                 UnitEntity found = BattleScene.Current.FindUnitAt(cursor);
@@ -215,9 +220,9 @@ namespace App
 
             cursorSprite.Tint = new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, (byte)alpha);
             // The tile height is taken from the map so the cursor sits on the terrain surface.
-            cursor.Height = BattleScene.Current.Map.fk(cursor);
-            Microsoft.Xna.Framework.Vector3 position = BattleScene.Current.Map.ff(new Vector3Data(cursor));
-            BattleScene.Current.View.oq(ref position);
+            cursor.Height = BattleScene.Current.Map.ExitCost(cursor);
+            Microsoft.Xna.Framework.Vector3 position = BattleScene.Current.Map.ToWorldPosition(new Vector3Data(cursor));
+            BattleScene.Current.View.ApplyTo(ref position);
             cursorSprite.Position = position;
             // The hand is drawn 40 pixels above the cursor.
             position.Y -= 40;

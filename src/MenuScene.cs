@@ -19,6 +19,11 @@ namespace App
             get { return components; }
         }
 
+        SceneNode IScene.Root
+        {
+            get { return components; }
+        }
+
         private MenuScene(): base()
         {
             components = new SceneNode(this, 0);

@@ -74,15 +74,15 @@ namespace App
 			CachedTexture texture = TextureCache.GetTexture("MessageWindow");
 			// The window is bottom-aligned to the y 384 line; text starts 16 pixels in and 8
 			// pixels below its top edge.
-			SpriteRenderer.Instance.DrawTexture(DrawLayer.Offset16, 0f, 384f-texture.Height, 0.5f, Color.White, "MessageWindow");
+			SpriteRenderer.Instance.AddText(DrawLayer.Offset16, 0f, 384f-texture.Height, 0.5f, Color.White, "MessageWindow");
 	        Vector2 v2=new Vector2(16f,384f-texture.Height+8f);
 	        Color c=Color.White;
 	        // Stage 0 shows the first line; any other value shows the second.
 	        if(type__==0)
-	        	TextRenderer.Instance.DrawString(ref v2,ref c,"あばばばばばばばばばばばばばば！！");
+	        	TextRenderer.Instance.QueueText(ref v2,ref c,"あばばばばばばばばばばばばばば！！");
 	        else
-				TextRenderer.Instance.DrawString(ref v2,ref c,"ＡＤＶ部は間に合わなかったんだ！！ごぬんぬ！！");
-	        v2.Y+=GameFontLoader.Default.LineHeight;
+				TextRenderer.Instance.QueueText(ref v2,ref c,"ＡＤＶ部は間に合わなかったんだ！！ごぬんぬ！！");
+	        v2.Y+=FontContent.Instance.LineHeight;
 		}
 		
 		private static AssetCache cache = new AssetCache();

@@ -47,10 +47,10 @@ namespace App
 				for( int x = 0; x < BattleScene.Current.Map.Width; x++ )
 				{
 					TilePosition temp = new TilePosition( x, y, 0 );
-					int index = y * BattleScene.Current.Map.Height + x;
+					int index = y * BattleScene.Current.Map.Width + x;
 					m_pFinding.Reachable[ index ] = false;
 
-					if( BattleScene.Current.Map.GetAltitude( temp ) <= 0 )
+					if( BattleScene.Current.Map.ExitCost( temp ) <= 0 )
 						continue;
 
 					UnitEntity pOther = BattleScene.Current.FindUnitAt( temp );
@@ -62,7 +62,7 @@ namespace App
 			}
 
 			BattleScene.Current.View.ScrollTo( m_pMyUnit.State.Position );
-			BattleScene.Current.View.SetScrollSpeed( BattleScene.MaxSpeed );
+			BattleScene.Current.View.SetTargetZoom( BattleScene.MaxSpeed );
 
 			ShowReachable();
 		}
@@ -91,7 +91,7 @@ namespace App
 
 						// FullPushしていなかったら、
 						// なにもしない。
-						if( pSelectCmd.Phase != CommandMenu.MenuPhase.Decided )
+						if( pSelectCmd.Phase != CommandMenu.MenuPhase.Active )
 							break;
 			
 						// The choice is copied before the menu is disposed, because LoadMap reads
@@ -114,11 +114,11 @@ namespace App
 						MoveRangeOverlay pFinalScr = Components5.FindComponent<MoveRangeOverlay>();
 
 						// 決定・・・
-						if( pCur.State == MapCursorController.SelectionState.Decided )
+						if( pCur.State == MapCursorController.SelectionState.Selecting )
 						{
 							pCur.IsVisible = false;
 							BattleScene.Current.View.ScrollTo( pCur.SelectedPosition );
-							BattleScene.Current.View.SetScrollSpeed( BattleScene.MaxSpeed );
+							BattleScene.Current.View.SetTargetZoom( BattleScene.MaxSpeed );
 							m_pMyUnit.State.Position = pCur.SelectedPosition;
 							// Facing comes from the offset between the chosen tile and the tile
 							// where the action started.
@@ -138,19 +138,19 @@ namespace App
 									m_State = FieldTransitionState.FadeOut;
 									break;
 								default:
-									m_pMyUnit.State.ApplyHit( Unit.HitKind.Waited );
+									m_pMyUnit.State.ApplyHit( Unit.HitKind.Critical );
 									this.Dispose();
 									return;
 							}
 						}
 						// キャンセル・・・
-						else if( pCur.State == MapCursorController.SelectionState.Cancelled )
+						else if( pCur.State == MapCursorController.SelectionState.Confirmed )
 						{
 							pCur.IsVisible = false;
 							// This branch never changed the unit's position, so only the view,
 							// range display and banner are reset before returning to Start.
 							BattleScene.Current.View.ScrollTo( m_pMyUnit.State.Position );
-							BattleScene.Current.View.SetScrollSpeed( BattleScene.MaxSpeed );
+							BattleScene.Current.View.SetTargetZoom( BattleScene.MaxSpeed );
 							ShowReachable();
 
 							PromptBanner pMsgClose = Components5.FindComponent<PromptBanner>();
@@ -171,15 +171,15 @@ namespace App
 						// cursor and the red overlay.
 						Components5.Attach( new UnitInfoPanel( m_pMyUnit.State, UnitInfoPanel.PanelSide.Left ), 0 );
 
-						MapCursorController pSourceCursor = new MapCursorController( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.Jump, MapCursorController.TargetMode.Attack );
+						MapCursorController pSourceCursor = new MapCursorController( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.Jump, MapCursorController.TargetMode.Enemy );
 						pSourceCursor.IsVisible = true;
 						Components5.Attach( pSourceCursor, 0 );
 
-						Components5.Attach( new PromptBanner( PromptBanner.PromptKind.SelectTarget ), 0 );
+						Components5.Attach( new PromptBanner( PromptBanner.PromptKind.AttackTarget ), 0 );
 
 						m_State = FieldTransitionState.Move;
 
-						MoveRangeOverlay pEntrySourceFaceCmd = new MoveRangeOverlay( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.Jump, MoveRangeOverlay.Faction.Red );
+						MoveRangeOverlay pEntrySourceFaceCmd = new MoveRangeOverlay( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.Jump, MoveRangeOverlay.Faction.Enemy );
 						Components5.Attach( pEntrySourceFaceCmd, 0 );
 						break;
 					}
@@ -188,7 +188,7 @@ namespace App
 						MapCursorController pSourceCursor = Components5.FindComponent<MapCursorController>();
 						MoveRangeOverlay pTargetCursor = Components5.FindComponent<MoveRangeOverlay>();
 
-						if( pSourceCursor.State == MapCursorController.SelectionState.Decided )
+						if( pSourceCursor.State == MapCursorController.SelectionState.Selecting )
 						{
 							// Facing is measured from the tile the unit has already moved to, not
 							// from the starting tile.
@@ -220,7 +220,7 @@ namespace App
 							pTargetCursor.Dispose();
 						}
 						// キャンセルされた時の
-						else if( pSourceCursor.State == MapCursorController.SelectionState.Cancelled )
+						else if( pSourceCursor.State == MapCursorController.SelectionState.Confirmed )
 						{
 							// 戻す。
 							UnitInfoPanel pInfoPanel = Components5.FindComponent<UnitInfoPanel>();
@@ -253,7 +253,7 @@ namespace App
 						}
 
 						m_State = FieldTransitionState.FadeOut;
-						m_pMyUnit.State.ApplyHit( Unit.HitKind.Attacked );
+						m_pMyUnit.State.ApplyHit( Unit.HitKind.Normal );
 						this.Dispose();
 						return;
 					}
@@ -268,19 +268,26 @@ namespace App
 			// Rebuilds destination selection from the current position with MoveRange: a cursor, a
 			// blue overlay, and a SelectMove banner that replaces any existing one.
 			BattleScene.Current.View.ScrollTo( m_pMyUnit.State.Position );
-			BattleScene.Current.View.SetScrollSpeed( BattleScene.BaseSpeed );
+			BattleScene.Current.View.SetTargetZoom( BattleScene.BaseSpeed );
 
-			MapCursorController pSourceCursor = new MapCursorController( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.MoveRange, MapCursorController.TargetMode.Move );
+			MapCursorController pSourceCursor = new MapCursorController( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.MoveRange, MapCursorController.TargetMode.Empty );
 			pSourceCursor.IsVisible = true;
 			Components5.Attach( pSourceCursor, 0 );
 
-			MoveRangeOverlay pDispTargetCommand = new MoveRangeOverlay( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.MoveRange, MoveRangeOverlay.Faction.Blue );
+			MoveRangeOverlay pDispTargetCommand = new MoveRangeOverlay( m_pMyUnit, m_pMyUnit.State.Position, m_pMyUnit.State.MoveRange, MoveRangeOverlay.Faction.Ally );
 			Components5.Attach( pDispTargetCommand, 0 );
 
 			PromptBanner pMsgClose = Components5.FindComponent<PromptBanner>();
 			if( pMsgClose != null )
 				pMsgClose.Dispose();
-			Components5.Attach( new PromptBanner( PromptBanner.PromptKind.SelectMove ), 0 );
+			Components5.Attach( new PromptBanner( PromptBanner.PromptKind.MoveTarget ), 0 );
+		}
+
+		// コマンドメニューとユニット情報を開く
+		void ShowReachable()
+		{
+			Components5.Attach( new CommandMenu( m_pMyUnit ), 0 );
+			Components5.Attach( new UnitInfoPanel( m_pMyUnit.State, UnitInfoPanel.PanelSide.Left ), 0 );
 		}
 	}
 }

@@ -47,6 +47,20 @@ namespace App
         #region Getter
         public List<MoveOption.StateChange> Changes { get { return changes; } }
         /// <summary>
+        /// 何もしない行動 (その場で向きも変えずに待つ)
+        /// </summary>
+        public static MoveOption CreateIdle(Unit _unit)
+        {
+            MoveOption idle = new MoveOption();
+            idle.Unit = _unit;
+            idle.Destination = _unit.Position;
+            idle.Direction = _unit.Facing;
+            idle.Kind = StepKind.Wait;
+            idle.OriginalPosition = _unit.Position;
+            idle.OriginalFacing = _unit.Facing;
+            return idle;
+        }
+        /// <summary>
         /// 記録した状態を元に戻す
         /// </summary>
         public void Commit()

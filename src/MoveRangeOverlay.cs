@@ -22,6 +22,11 @@ namespace App
             get { return components; }
         }
 
+        ActorNode IGameObject.Components
+        {
+            get { return components; }
+        }
+
         public MoveRangeOverlay(UnitEntity entity, TilePosition position, int distance, Faction faction)
             : base()
         {
@@ -74,8 +79,8 @@ namespace App
         public virtual void Update()
         {
             Microsoft.Xna.Framework.Graphics.Color color = new Color(TeamColors[(int)faction].R, TeamColors[(int)faction].G, TeamColors[(int)faction].B, 128);
-            Microsoft.Xna.Framework.Vector3 position = BattleScene.Current.Map.ff(new Vector3Data(center));
-            BattleScene.Current.View.oq(ref position);
+            Microsoft.Xna.Framework.Vector3 position = BattleScene.Current.Map.ToWorldPosition(new Vector3Data(center));
+            BattleScene.Current.View.ApplyTo(ref position);
 
             // The enemy overlay hides the center tile; the others tint it.
             if (faction != Faction.Enemy)
@@ -116,17 +121,17 @@ namespace App
                     {
                         TilePosition cell = TilePosition.Add(start, TilePosition.Multiply(steps[j], k));
 
-                        if (BattleScene.Current.Map.fn(cell))
+                        if (BattleScene.Current.Map.InBounds(cell))
                         {
                             // The enemy overlay marks occupied tiles too; the others skip tiles
                             // with a unit.
                             if (faction == Faction.Enemy || faction != Faction.Enemy && BattleScene.Current.FindUnitAt(cell) == null)
                             {
                                 markers[index].IsVisible = true;
-                                cell.Height = BattleScene.Current.Map.fk(cell);
+                                cell.Height = BattleScene.Current.Map.ExitCost(cell);
 
-                                position = BattleScene.Current.Map.ff(new Vector3Data(cell));
-                                BattleScene.Current.View.oq(ref position);
+                                position = BattleScene.Current.Map.ToWorldPosition(new Vector3Data(cell));
+                                BattleScene.Current.View.ApplyTo(ref position);
                                 markers[index].Position = position;
 
                                 markers[index].Tint = color;

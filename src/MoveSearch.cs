@@ -437,6 +437,23 @@ namespace App
         }
 
         /// <summary>
+        /// 探索中のユニットの最短行動ターン数 (行動できるユニットがいなければ int.MaxValue)
+        /// </summary>
+        public int GetSearchLimit()
+        {
+            int ret = int.MaxValue;
+            foreach (Unit player in units)
+            {
+                if (player.CanAct())
+                {
+                    int turn = (99 + player.Agility - player.Charge) / player.Agility;
+                    if (turn <= ret) ret = turn;
+                }
+            }
+            return ret;
+        }
+
+        /// <summary>
         /// 探索の上限を調べる
         /// </summary>
         private void ApplySearchLimit()

@@ -36,6 +36,55 @@ namespace App
             }
         }
 
+        /// <summary>
+        /// 開始座標から通行可能な座標だけを通って、歩数が_range未満で行ける座標を全て返す(開始座標を含む)
+        /// </summary>
+        public List<TilePosition> FindMovable(TilePosition _start, int _range)
+        {
+            //高さを無視して移動の計算をする
+            _start.Height = 0;
+
+            List<TilePosition> result = new List<TilePosition>();
+            List<int> distStep = new List<int>(width * height);
+            for (int i = 0; i < width * height; ++i)
+            {
+                distStep.Add(-1);
+            }
+
+            Queue<TilePosition> searchingList = new Queue<TilePosition>();
+            distStep[_start.Y * width + _start.X] = 0;
+            result.Add(_start);
+            searchingList.Enqueue(_start);
+
+            while (searchingList.Count > 0)
+            {
+                TilePosition current = searchingList.Dequeue();
+                int nextStep = distStep[current.Y * width + current.X] + 1;
+                if (nextStep >= _range)
+                {
+                    continue;
+                }
+
+                for (int d = 0; d < 4; ++d)
+                {
+                    TilePosition next = TilePosition.Add(current, Directions.GetDirection(d));
+                    if (!map.InBounds(next))
+                    {
+                        continue;
+                    }
+                    int index = next.Y * width + next.X;
+                    if (distStep[index] >= 0 || reachable[index] == false)
+                    {
+                        continue;
+                    }
+                    distStep[index] = nextStep;
+                    result.Add(next);
+                    searchingList.Enqueue(next);
+                }
+            }
+            return result;
+        }
+
         public List<TilePosition> FindPath(TilePosition _starMass, TilePosition _targetMass)
         {
             //高さを無視して移動の計算をする

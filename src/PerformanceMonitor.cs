@@ -19,6 +19,11 @@ namespace App
             get { return components; }
         }
 
+        ActorNode IGameObject.Components
+        {
+            get { return components; }
+        }
+
         public PerformanceMonitor()
             : base()
         {

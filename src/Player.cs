@@ -69,6 +69,7 @@ namespace App
 		/// キャラクター
 		/// </summary>
 		public ActorNode Components4 { get { return mC; } }
+		ActorNode IGameObject.Components { get { return mC; } }
 
 		/// <summary>
 		/// シーン
@@ -191,6 +192,19 @@ namespace App
 		/// <param name="graphicsDevice"></param>
 		public virtual void DeviceReset(GraphicsDevice graphicsDevice)
 		{
+		}
+
+		/// <summary>
+		/// 表示中のページの文字列をフォントでバックバッファに描く
+		/// </summary>
+		public void qn(GraphicsDevice graphicsDevice)
+		{
+			FontContent.Instance.BeginDraw();
+			foreach (TextEntry entry in mDeffered)
+			{
+				FontContent.Instance.DrawText(ref entry.Position, ref entry.Tint, entry.Text);
+			}
+			FontContent.Instance.EndDraw();
 		}
 
 		/// <summary>

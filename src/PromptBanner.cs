@@ -75,13 +75,13 @@ namespace App
 				break;
     		}
 			// Banner sits 8 pixels above the line ending at y 384; left holds the scroll offset.
-			Vector2 position = new Vector2(16+left,384f-GameFontLoader.Default.LineHeight-8);
+			Vector2 position = new Vector2(16+left,384f-FontContent.Instance.LineHeight-8);
 			Color c = Color.White;
-			TextRenderer.Instance.DrawString(ref position, ref c, message);
+			TextRenderer.Instance.QueueText(ref position, ref c, message);
 			// A second copy 512 pixels to the right fills the gap as the first scrolls off, so the
 			// text appears to loop.
 			position.X += 512f;
-			TextRenderer.Instance.DrawString(ref position, ref c, message);
+			TextRenderer.Instance.QueueText(ref position, ref c, message);
 			left-=1.5f;
 			// Wrap by one copy width once a full 512 pixels has scrolled, keeping left in (-512,
 			// 0] at a scroll rate of 1.5 pixels per frame.

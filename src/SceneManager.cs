@@ -22,7 +22,7 @@ namespace App
 				case SoundCue.Title:
 					return new TitleScene();
 				case SoundCue.Host:
-					return new SceneHost();
+					return BattleScene.Current = new BattleScene();
 				case SoundCue.ReturnTitle:
 					return new TitleScene();
 				case SoundCue.Main:

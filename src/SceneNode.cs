@@ -49,7 +49,7 @@ namespace App
 		/// Changing the layer while attached removes the node and inserts it again, so its place
 		/// among siblings follows the new priority.
 		/// </summary>
-		public int Layer { get { return mPriority; } set { if (mParent != null) { 階層除去(); mPriority = value; mParent.親追加(mObject); } else { mPriority = value; }  } }
+		public int Layer { get { return mPriority; } set { if (mParent != null) { 階層除去(); mPriority = value; mParent.AttachOwner(mObject); } else { mPriority = value; }  } }
 
 		public System.Type OwnerType { get { return mType; } set { mType = value; } }
 
@@ -171,6 +171,41 @@ namespace App
 			else
 			{
 				return mParent.FindComponent<T0>();
+			}
+		}
+
+		/// <summary>
+		/// 指定したシーンを優先順位に従って階層に繋ぐ。既に繋がれていたら何もしない。
+		/// Nodes of equal priority keep the order they were attached in.
+		/// </summary>
+		public void AttachOwner(IScene w)
+		{
+			SceneNode node = w.Root;
+
+			if (node.mParent != null)
+			{
+				return;
+			}
+			node.mParent = this;
+
+			SceneNode previous = null;
+			for (SceneNode scan = mChild; scan != null; scan = scan.mNext)
+			{
+				if (scan.mPriority > node.mPriority)
+				{
+					break;
+				}
+				previous = scan;
+			}
+			if (previous == null)
+			{
+				node.mNext = mChild;
+				mChild = node;
+			}
+			else
+			{
+				node.mNext = previous.mNext;
+				previous.mNext = node;
 			}
 		}
 

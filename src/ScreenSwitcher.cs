@@ -47,12 +47,14 @@ namespace App
 		/// </summary>
 		public ActorNode Disposables { get { return m_pUpdateTable; } }
 		ActorNode m_pUpdateTable;
+		ActorNode IGameObject.Components { get { return Disposables; } }
 
 		/// <summary>
 		/// 描画テーブル
 		/// </summary>
 		public SceneNode Updaters { get { return m_pRenderTable; } }
 		SceneNode m_pRenderTable;
+		SceneNode IScene.Root { get { return Updaters; } }
 
 		// bがアプデート時に作って代入するので、人に渡さないでください。
 		IGameObject m_MessageBackObject;
@@ -157,7 +159,7 @@ namespace App
 				Disposables.Attach( m_MessageBackObject, m_RenderOffset );
 				// The new object is cast to IScene, so every object CreateScene returns has to
 				// implement it.
-				Updaters.Register( (IScene)m_MessageBackObject );
+				Updaters.AttachOwner( (IScene)m_MessageBackObject );
 				m_Current = m_Requested;
 			}
 		}

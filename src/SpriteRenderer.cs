@@ -11,6 +11,7 @@ namespace App
 		/// </summary>
 		public ActorNode Disposables { get { return m_pUpdateTable; } }
 		ActorNode m_pUpdateTable;
+		ActorNode IGameObject.Components { get { return Disposables; } }
 
 		public static SpriteRenderer Instance { get { return ms_Instance; } }
 
@@ -48,6 +49,14 @@ namespace App
 			m_Commands.Sort();
 			foreach( DrawCommand cmd in m_Commands )
 				cmd.Draw( gd );
+		}
+
+		/// <summary>
+		/// 描画命令を全て捨てる。
+		/// </summary>
+		public void ClearQueue()
+		{
+			m_Commands.Clear();
 		}
 
 		public void AddSprite( DrawLayer layer, Color color )

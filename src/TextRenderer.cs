@@ -22,9 +22,11 @@ namespace App
 
 		public ActorNode Components23 { get { return m_pUpdateTable; } }
 		ActorNode m_pUpdateTable;
+		ActorNode IGameObject.Components { get { return Components23; } }
 
 		public SceneNode Updaters { get { return m_pRenderTable; } }
 		SceneNode m_pRenderTable;
+		SceneNode IScene.Root { get { return Updaters; } }
 		int m_RenderOffset = 13;
 
 		class QueuedText
@@ -120,10 +122,10 @@ namespace App
 		/// </summary>
 		public void FlushDrawQueue( GraphicsDevice pd )
 		{
-			GameFontLoader.Font.BeginDraw();
+			FontContent.Instance.BeginDraw();
 			foreach( QueuedText q in m_Messages )
-				GameFontLoader.Font.DrawText( ref q.Position, ref q.Tint, q.Text );
-			GameFontLoader.Font.EndDraw();
+				FontContent.Instance.DrawText( ref q.Position, ref q.Tint, q.Text );
+			FontContent.Instance.EndDraw();
 		}
 
 		public void QueueText( ref Microsoft.Xna.Framework.Vector2 pos, ref Microsoft.Xna.Framework.Graphics.Color color, string msg )

@@ -71,7 +71,7 @@ namespace App
 			// under the same key is ignored.
 			if (TextureCache.Instance.mAssetList.ContainsKey(key))
 			{
-				TextureCache.Instance.mAssetList[key].参照数 += 1;
+				TextureCache.Instance.mAssetList[key].Opacity += 1;
 			}
 			else
 			{
@@ -80,7 +80,7 @@ namespace App
 				// Textures added without a device are loaded later by SetDevice.
 				if (TextureCache.Instance.mGraphicDevice != null)
 				{
-					TextureCache.Instance.mAssetList[key].読込(TextureCache.Instance.mGraphicDevice);
+					TextureCache.Instance.mAssetList[key].CreateResource(TextureCache.Instance.mGraphicDevice);
 				}
 			}
 		}
@@ -95,11 +95,11 @@ namespace App
 			CachedTexture ay = TextureCache.Instance.mAssetList[key];
 			// Release on an unknown key throws. At count 0 the texture is dropped from the cache,
 			// and a later Acquire loads it again.
-			if (--ay.参照数 == 0)
+			if (--ay.Opacity == 0)
 			{
 				if (TextureCache.Instance.mGraphicDevice != null)
 				{
-					TextureCache.Instance.mAssetList[key].解放();
+					TextureCache.Instance.mAssetList[key].ReleaseResource();
 				}
 				TextureCache.Instance.mAssetList[key].Dispose();
 				TextureCache.Instance.mAssetList.Remove(key);
@@ -113,7 +113,7 @@ namespace App
 		{
 			foreach (KeyValuePair<string, CachedTexture> asset in TextureCache.Instance.mAssetList)
 			{
-				asset.Value.読込(graphicsDevice);
+				asset.Value.CreateResource(graphicsDevice);
 			}
 			TextureCache.Instance.mGraphicDevice = graphicsDevice;
 		}
@@ -129,7 +129,7 @@ namespace App
 
 			foreach (KeyValuePair<string, CachedTexture> asset in TextureCache.Instance.mAssetList)
 			{
-				asset.Value.解放();
+				asset.Value.ReleaseResource();
 			}
 		}
 	}

@@ -16,6 +16,7 @@ namespace App
 		/// キャラクター階層
 		/// </summary>
 		public ActorNode Components5 { get { return mC; } }
+		ActorNode IGameObject.Components { get { return mC; } }
 
 		/// <summary>
 		/// コンストラクタ

@@ -29,6 +29,7 @@ namespace App
 		private int mAnimation;
 
 		public ActorNode Components22 { get { return mC; } }
+		ActorNode IGameObject.Components { get { return mC; } }
 
 		/// <summary>
 		/// 現在のアニメーション番号

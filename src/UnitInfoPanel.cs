@@ -22,6 +22,11 @@ namespace App
             get { return components; }
         }
 
+        ActorNode IGameObject.Components
+        {
+            get { return components; }
+        }
+
         public Unit Target
         {
             get { return unit; }
@@ -69,11 +74,11 @@ namespace App
                 position = new Vector2(272, 320);
             }
 
-            TextRenderer.apk.rq(ref position, ref color, string.Format("[{0}] Lv{1}/Exp{2}", unit.Stats.ir, unit.MovePoints, unit.ActionPoints));
+            TextRenderer.Instance.QueueText(ref position, ref color, string.Format("[{0}] Lv{1}/Exp{2}", unit.Stats.label, unit.MovePoints, unit.ActionPoints));
             position.Y += 12;
-            TextRenderer.apk.rq(ref position, ref color, string.Format("HP {0}/{1}", unit.HitPoints, unit.Stats.iv));
+            TextRenderer.Instance.QueueText(ref position, ref color, string.Format("HP {0}/{1}", unit.HitPoints, unit.Stats.maxHitPoints));
             position.Y += 12;
-            TextRenderer.apk.rq(ref position, ref color, string.Format("MP {0}/{1}", unit.Gauge, unit.Stats.iw));
+            TextRenderer.Instance.QueueText(ref position, ref color, string.Format("MP {0}/{1}", unit.Gauge, unit.Stats.magic));
             position.Y += 12;
         }
 

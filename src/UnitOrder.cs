@@ -11,7 +11,7 @@ namespace App
 
 		/// <summary>
 		/// Units that cannot act, or null, sort to the end. Ready units come first by charge from
-		/// high to low, then by Stats.Index from low to high.
+		/// high to low, then by Stats.id from low to high.
 		/// </summary>
 		public int Compare(Unit x, Unit y)
 		{
@@ -27,7 +27,7 @@ namespace App
 
 			if (ret != 0) return -ret;
 
-			return x.Stats.Index.CompareTo(y.Stats.Index);
+			return x.Stats.id.CompareTo(y.Stats.id);
 		}
 
 		#endregion

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -6,6 +8,41 @@ namespace App
 {
 	class UnitParser
 	{
+		/// <summary>
+		/// ユニット定義ファイルを読み込む。番号はファイル内の順番、HPは満タン、高さはマップから取る
+		/// </summary>
+		/// <param name="path"></param>
+		/// <param name="map"></param>
+		/// <returns></returns>
+		public static List<UnitEntity> Parse(string path, GameMap map)
+		{
+			List<UnitEntity> units = new List<UnitEntity>();
+
+			XmlDocument doc = new XmlDocument();
+			doc.XmlResolver = null;
+			doc.Load(path);
+
+			foreach (XmlNode node in doc["Units"])
+			{
+				if (node.NodeType != XmlNodeType.Element || node.Name != "Unit")
+					continue;
+
+				XmlElement element = (XmlElement)node;
+				UnitEntity unit = new UnitEntity(element.GetAttribute("chara"), units.Count, 陣営取得(element.GetAttribute("side")));
+				unit.State.Stats.label = element.GetAttribute("name");
+				unit.State.Stats.moveKind = 役割取得(element.GetAttribute("role"));
+				unit.State.HitPoints = unit.State.Stats.maxHitPoints;
+
+				TilePosition pos = new TilePosition(int.Parse(element.GetAttribute("x")), int.Parse(element.GetAttribute("y")), 0);
+				pos.Height = map.ExitCost(pos);
+				unit.State.Position = pos;
+
+				units.Add(unit);
+			}
+
+			return units;
+		}
+
 		/// <summary>
 		/// 文字列から陣営を取得する
 		/// </summary>

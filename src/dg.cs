@@ -54,6 +54,7 @@ namespace App
 		
 		public override void Draw(GraphicsDevice graphicsDevice)
 		{
+			graphicsDevice.Clear(color);
 		}
 	}
 	
@@ -75,6 +76,7 @@ namespace App
 		
 		public override void Draw(GraphicsDevice graphicsDevice)
 		{
+			graphicsDevice.Clear(ClearOptions.Target, col, 0f, 0, new Rectangle[] { new Rectangle(x, y, w, h) });
 		}
 	}
 	
@@ -96,6 +98,11 @@ namespace App
 		
 		public override void Draw(GraphicsDevice graphicsDevice)
 		{
+			CachedTexture texture = TextureCache.GetTexture(key);
+			Vector2 pos = position;
+			Vector2 origin = Vector2.Zero;
+			Vector2 scaling = new Vector2(1f,1f);
+			texture.Draw(ref pos, depth, ref origin, ref scaling, 0.0f, ref color);
 		}
 	}
 	

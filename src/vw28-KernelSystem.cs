@@ -17,6 +17,7 @@ namespace App
 		static NullDrawable ms_Placeholder = new NullDrawable();
 
 		public ActorNode Handles { get; private set; }
+		ActorNode IGameObject.Components { get { return Handles; } }
 
 		string m_Handle;
 
@@ -224,6 +225,15 @@ namespace App
 		{
 		}
 
+		private void button1_Click( object sender, EventArgs e )
+		{
+			// 選ばれた "WxH" を幅と高さに分ける
+			string[] size = ( (string)comboBox1.SelectedItem ).Split( 'x' );
+			width = int.Parse( size[ 0 ] );
+			height = int.Parse( size[ 1 ] );
+			Close();
+		}
+
 		private void button2_Click( object sender, EventArgs e )
 		{
 			// button2 already carries DialogResult.Cancel, so a modal caller sees Cancel after
@@ -283,6 +293,7 @@ namespace App
 		}
 
 		SceneNode m_RenderTable;
+		SceneNode IScene.Root { get { return Updaters; } }
 
 		Microsoft.Xna.Framework.Graphics.Texture2D m_Texture;
 		int m_FontSize;
