@@ -1,0 +1,104 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+// The program keeps its scenes and renderers in static instances, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace App.Tests
+{
+	/// <summary>
+	/// Runs the program's own MainGame loop in a window (the README runs the tests under Xvfb) and
+	/// calls a script after each update with the update's number; the game exits when it returns
+	/// false. Keys tapped by the script are down for exactly one update, so a key tapped on two updates in a
+	/// row is one press held.
+	/// </summary>
+	class ScriptedGame : MainGame
+	{
+		readonly Func<int, bool> m_Script;
+		readonly List<Keys> m_Tapped = new List<Keys>();
+		int m_Frame;
+
+		ScriptedGame(Func<int, bool> script)
+		{
+			m_Script = script;
+		}
+
+		public static void Play(SoundCue start, Func<int, bool> script)
+		{
+			Environment.CurrentDirectory = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+			SceneManager.Instance.Request(start);
+			ScriptedGame game = new ScriptedGame(script);
+			game.BackBufferWidth = 512;
+			game.BackBufferHeight = 384;
+			MainGame.Instance = game;
+			game.Run();
+		}
+
+		static ScriptedGame Current
+		{
+			get { return (ScriptedGame)MainGame.Instance; }
+		}
+
+		public static void Tap(params Keys[] keys)
+		{
+			foreach (Keys key in keys)
+			{
+				Keyboard.SetKeyState(key, true);
+				Current.m_Tapped.Add(key);
+			}
+		}
+
+		protected override void Update(GameTime gameTime)
+		{
+			base.Update(gameTime);
+			foreach (Keys key in m_Tapped)
+			{
+				Keyboard.SetKeyState(key, false);
+			}
+			m_Tapped.Clear();
+			if (!m_Script(m_Frame++))
+			{
+				Exit();
+			}
+		}
+	}
+
+	/// <summary>
+	/// What the last update queued for the screen: text lines in order, and the sprite commands
+	/// (their texture keys, or their type where they have none) sorted by name.
+	/// </summary>
+	static class Screen
+	{
+		public static List<string> Texts()
+		{
+			List<string> texts = new List<string>();
+			foreach (object entry in Field<IEnumerable>(TextRenderer.Instance, "m_Messages"))
+			{
+				texts.Add(Field<string>(entry, "Text"));
+			}
+			return texts;
+		}
+
+		public static List<string> Sprites()
+		{
+			List<string> keys = new List<string>();
+			foreach (object command in Field<IEnumerable>(SpriteRenderer.Instance, "m_Commands"))
+			{
+				FieldInfo key = command.GetType().GetField("key", BindingFlags.Instance | BindingFlags.NonPublic);
+				keys.Add(key == null ? command.GetType().Name : (string)key.GetValue(command));
+			}
+			keys.Sort(string.CompareOrdinal);
+			return keys;
+		}
+
+		static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+		}
+	}
+}
