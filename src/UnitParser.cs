@@ -28,9 +28,12 @@ namespace App
 					continue;
 
 				XmlElement element = (XmlElement)node;
-				UnitEntity unit = new UnitEntity(element.GetAttribute("chara"), units.Count, 陣営取得(element.GetAttribute("side")));
+				Difficulty side = 陣営取得(element.GetAttribute("side"));
+				YesNo role = 役割取得(element.GetAttribute("role"));
+
+				UnitEntity unit = new UnitEntity(element.GetAttribute("chara"), units.Count, side);
 				unit.State.Stats.label = element.GetAttribute("name");
-				unit.State.Stats.moveKind = 役割取得(element.GetAttribute("role"));
+				unit.State.Stats.moveKind = role;
 				unit.State.HitPoints = unit.State.Stats.maxHitPoints;
 
 				TilePosition pos = new TilePosition(int.Parse(element.GetAttribute("x")), int.Parse(element.GetAttribute("y")), 0);

@@ -20,19 +20,39 @@ namespace App.Tests
 	class ScriptedGame : MainGame
 	{
 		readonly Func<int, bool> m_Script;
+		readonly int m_UpdatesPerFrame;
 		readonly List<Keys> m_Tapped = new List<Keys>();
 		int m_Frame;
+		bool m_Done;
 
-		ScriptedGame(Func<int, bool> script)
+		ScriptedGame(int updatesPerFrame, Func<int, bool> script)
 		{
+			m_UpdatesPerFrame = updatesPerFrame;
 			m_Script = script;
+		}
+
+		/// <summary>
+		/// The program reads its data relative to the current directory.
+		/// </summary>
+		public static void EnterDataFolder()
+		{
+			Environment.CurrentDirectory = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
 		}
 
 		public static void Play(SoundCue start, Func<int, bool> script)
 		{
-			Environment.CurrentDirectory = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+			Play(start, 1, script);
+		}
+
+		/// <summary>
+		/// Runs several updates (each followed by the script) before each drawn frame, so that long
+		/// flows take less time.
+		/// </summary>
+		public static void Play(SoundCue start, int updatesPerFrame, Func<int, bool> script)
+		{
+			EnterDataFolder();
 			SceneManager.Instance.Request(start);
-			ScriptedGame game = new ScriptedGame(script);
+			ScriptedGame game = new ScriptedGame(updatesPerFrame, script);
 			game.BackBufferWidth = 512;
 			game.BackBufferHeight = 384;
 			MainGame.Instance = game;
@@ -55,15 +75,19 @@ namespace App.Tests
 
 		protected override void Update(GameTime gameTime)
 		{
-			base.Update(gameTime);
-			foreach (Keys key in m_Tapped)
+			for (int i = 0; i < m_UpdatesPerFrame && !m_Done; i++)
 			{
-				Keyboard.SetKeyState(key, false);
-			}
-			m_Tapped.Clear();
-			if (!m_Script(m_Frame++))
-			{
-				Exit();
+				base.Update(gameTime);
+				foreach (Keys key in m_Tapped)
+				{
+					Keyboard.SetKeyState(key, false);
+				}
+				m_Tapped.Clear();
+				if (!m_Script(m_Frame++))
+				{
+					m_Done = true;
+					Exit();
+				}
 			}
 		}
 	}
@@ -94,6 +118,19 @@ namespace App.Tests
 			}
 			keys.Sort(string.CompareOrdinal);
 			return keys;
+		}
+
+		/// <summary>
+		/// The text of the page Player shows, in the order it was queued.
+		/// </summary>
+		public static List<string> Page()
+		{
+			List<string> texts = new List<string>();
+			foreach (object entry in Field<IEnumerable>(Player.Instance, "mDeffered"))
+			{
+				texts.Add(Field<string>(entry, "Text"));
+			}
+			return texts;
 		}
 
 		static T Field<T>(object owner, string name)
