@@ -51,6 +51,11 @@ namespace App.Tests
 		public static void Play(SoundCue start, int updatesPerFrame, Func<int, bool> script)
 		{
 			EnterDataFolder();
+			// A failed test may have left keys down.
+			foreach (Keys key in Enum.GetValues(typeof(Keys)))
+			{
+				Keyboard.SetKeyState(key, false);
+			}
 			SceneManager.Instance.Request(start);
 			ScriptedGame game = new ScriptedGame(updatesPerFrame, script);
 			game.BackBufferWidth = 512;
