@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
-using Keys = Microsoft.Xna.Framework.Input.Keys;
 
 namespace App.Tests
 {
@@ -15,15 +14,14 @@ namespace App.Tests
 		}
 
 		/// <summary>
-		/// Our units wait on every turn (menu: Down to 待機, X, then X on their own tile); the enemy
-		/// in reach attacks until both are defeated, the other has nobody in reach and waits.
+		/// Our units wait on every turn; the enemy in reach attacks until both are defeated, the
+		/// other has nobody in reach and waits.
 		/// </summary>
 		[Fact]
 		public void RoundsRunByChargeUntilMissionFailedThenTheTitle()
 		{
 			List<string> acted = new List<string>();
 			Dictionary<Unit, bool> wasBlocked = new Dictionary<Unit, bool>();
-			CommandMenu movedDown = null;
 			int lastTurn = 0;
 			int failedAt = -1;
 
@@ -62,20 +60,7 @@ namespace App.Tests
 					failedAt = frame;
 				}
 
-				MoveAction action = battle.Components21.FindComponent<MoveAction>();
-				if (action != null && frame % 2 == 0)
-				{
-					CommandMenu menu = action.Components5.FindComponent<CommandMenu>();
-					if (menu != null && menu != movedDown)
-					{
-						ScriptedGame.Tap(Keys.Down);
-						movedDown = menu;
-					}
-					else if (menu != null || action.Components5.FindComponent<MapCursorController>() != null)
-					{
-						ScriptedGame.Tap(Keys.X);
-					}
-				}
+				ScriptedGame.WaitWithOurUnits(battle, frame);
 				Assert.True(frame < 20000, "the battle did not end");
 				return true;
 			});

@@ -64,6 +64,30 @@ namespace App.Tests
 			game.Run();
 		}
 
+		/// <summary>
+		/// Plays our units' turns by waiting where they stand: in the command menu Down to 待機 and
+		/// X, then X on the unit's own tile. Call it on every update of a battle.
+		/// </summary>
+		public static void WaitWithOurUnits(BattleScene battle, int frame)
+		{
+			MoveAction action = battle.Components21.FindComponent<MoveAction>();
+			if (action == null || frame % 2 != 0)
+			{
+				return;
+			}
+			CommandMenu menu = action.Components5.FindComponent<CommandMenu>();
+			if (menu != null && menu != Current.m_MovedDown)
+			{
+				Tap(Keys.Down);
+				Current.m_MovedDown = menu;
+			}
+			else if (menu != null || action.Components5.FindComponent<MapCursorController>() != null)
+			{
+				Tap(Keys.X);
+			}
+		}
+		CommandMenu m_MovedDown;
+
 		static ScriptedGame Current
 		{
 			get { return (ScriptedGame)MainGame.Instance; }
