@@ -15,10 +15,6 @@ namespace App
 			get { return ms_Instance; }
 		}
 
-		public ContentManager Content
-		{
-			get { return m_Content; }
-		}
 		ContentManager m_Content;
 
 		public void LoadEffect( ContentManager content )
