@@ -3,7 +3,6 @@
 // Update and Draw about 60 times a second on the thread that called Run, and shows the back
 // buffer bitmap in the window after each Draw. A helper thread only paces the frames.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -48,20 +47,12 @@ namespace Microsoft.Xna.Framework
         }
     }
 
-    /// <summary>Services by type.</summary>
+    /// <summary>The game's services; the game registers none.</summary>
     public class GameServiceContainer : IServiceProvider
     {
-        private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
-
-        public void AddService(Type type, object provider)
-        {
-            services.Add(type, provider);
-        }
-
         public object GetService(Type type)
         {
-            object provider;
-            return services.TryGetValue(type, out provider) ? provider : null;
+            return null;
         }
     }
 

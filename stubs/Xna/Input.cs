@@ -63,11 +63,6 @@ namespace Microsoft.Xna.Framework.Input
             }
             return (word & (1UL << (code & 63))) != 0;
         }
-
-        public bool IsKeyUp(Keys key)
-        {
-            return !IsKeyDown(key);
-        }
     }
 
     /// <summary>The keyboard; safe to use from any thread.</summary>
