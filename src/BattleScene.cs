@@ -331,16 +331,24 @@ namespace App
 		/// </summary>
 		public int MinimumDelay()
 		{
+			return MinimumDelay(mActionList);
+		}
+
+		/// <summary>
+		/// 指定ユニットの最短行動ターン数を取得 (MoveSearch も自分のユニットの写しで使う)
+		/// </summary>
+		public static int MinimumDelay(List<Unit> units)
+		{
 			int ret = int.MaxValue;
 
-			foreach(UnitEntity unit in mUnits)
+			foreach(Unit unit in units)
 			{
-				if(unit.State.CanAct())
+				if(unit.CanAct())
 				{
 					// Rounded-up number of steps until charge reaches 99, for example agility 10
 					// and charge 45 gives (99+10-45)/10 = 6. Agility must not be zero. Returns
 					// int.MaxValue when no unit can act.
-					int turn = (99 + unit.State.Agility - unit.State.Charge) / unit.State.Agility;
+					int turn = (99 + unit.Agility - unit.Charge) / unit.Agility;
 					if (turn <= ret) ret = turn;
 				}
 			}

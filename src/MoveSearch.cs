@@ -441,16 +441,7 @@ namespace App
         /// </summary>
         public int GetSearchLimit()
         {
-            int ret = int.MaxValue;
-            foreach (Unit player in units)
-            {
-                if (player.CanAct())
-                {
-                    int turn = (99 + player.Agility - player.Charge) / player.Agility;
-                    if (turn <= ret) ret = turn;
-                }
-            }
-            return ret;
+            return BattleScene.MinimumDelay(units);
         }
 
         /// <summary>
