@@ -106,7 +106,7 @@ namespace App
                             else if (child.Name.ToLower() == "pattern")
                             {
                                 XmlElement childElement = child as XmlElement;
-                                foreach (XmlElement setElement in childElement)
+                                foreach (XmlNode setElement in childElement)
                                 {
                                     if (setElement.Name.ToLower() == "set")
                                     {

@@ -66,7 +66,7 @@ namespace App
 			}
 		}
 		
-		public bool IsMirrored
+		public bool IsVisible
 		{
 			get
 			{

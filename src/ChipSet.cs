@@ -72,7 +72,7 @@ namespace App
 						int counter = 0;
 
 						// リストに登録
-						foreach (XmlElement child in element)
+						foreach (XmlNode child in element)
 						{
 							if (child.Name == "Sprite")
 							{
@@ -88,7 +88,7 @@ namespace App
 							}
 							else if (child.Name == "Pattern")
 							{
-								foreach (XmlElement set in child)
+								foreach (XmlNode set in child)
 								{
 									if (set.Name == "Set")
 									{

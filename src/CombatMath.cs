@@ -67,8 +67,8 @@ namespace App
             int fixHeightRate = (heightDif * 5);
 
             // Base 90; for example a difference of +8 (rate 5) and a height gap of 2 (rate 10)
-            // give 75. Nothing clamps the result.
-            return 90 - (fixLuckRate + fixHeightRate);
+            // give 85. Nothing clamps the result.
+            return 90 + fixLuckRate - fixHeightRate;
 
         }
 
@@ -92,7 +92,7 @@ namespace App
             }
             else
             {
-                return Matchup.Strong;
+                return Matchup.Weak;
             }
         }
         public enum  Matchup : int

@@ -219,8 +219,8 @@ namespace App
             //レイヤー0のタイルを取得する
             Stage tile = TileAt(0, _pos.X, _pos.Y);
 
-            // Layer 0 must have a tile at every position, otherwise tile is null and this loop
-            // throws.
+            // A position with no point in layer 0 has no ground, so its height stays 0.
+            if (tile == null) return height;
             foreach (MenuItem chip in tile.MenuItems)
             {
                 //チップの高さを加える
@@ -255,9 +255,9 @@ namespace App
                     //横
                     for (int x = 0; x < mapWidth; ++x)
                     {
-                        // ProjectChips and Dispose both use every tile, so any null entry left in
-                        // a layer throws here.
+                        // A position with no point in this layer stays null and has nothing to draw.
                         Stage tile = layer.Value[y * mapWidth + x];
+                        if (tile == null) continue;
 
                         //チップセットの描画
                         foreach (MenuItem chip in tile.MenuItems)
@@ -335,7 +335,7 @@ namespace App
                     // TileItem
                     foreach (Stage tile in layer.Value)
                     {
-                        tile.Dispose();
+                        if (tile != null) tile.Dispose();
                     }
                 }
             }

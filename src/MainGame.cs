@@ -55,6 +55,7 @@ namespace App
 
         void IDisposable.Dispose()
         {
+            base.Dispose();
         }
 
         protected override void Initialize()

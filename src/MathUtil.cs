@@ -73,9 +73,9 @@ namespace App
 		/// </summary>
 		public static bool IsBetween(IComparable target, IComparable min, IComparable max)
 		{
-			if (min.CompareTo(target) < 0)
+			if (min.CompareTo(target) > 0)
 				return false;
-			if (min.CompareTo(max) >= 0)
+			if (max.CompareTo(target) < 0)
 				return false;
 			return true;
 		}

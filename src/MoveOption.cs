@@ -73,14 +73,17 @@ namespace App
                 {
                     case StateChange.ChangeKind.Hp:
                         behavior.unit.HitPoints = behavior.value;
+                        // A unit that had HP left was not defeated, so undoing a finishing hit
+                        // revives it.
+                        if (behavior.value > 0) behavior.unit.StateFlags &= ~Unit.UnitFlags.Defeated;
                         break;
                     case StateChange.ChangeKind.Gauge:
                         behavior.unit.Charge = behavior.value;
                         break;
                     case StateChange.ChangeKind.Block:
-                        // Block always restores to false rather than an earlier value, so it is
-                        // only recorded for units that were unblocked before acting.
-                        behavior.unit.IsBlocked = false;
+                        // Value 1 restores a blocked unit; the mover's own entry records 0, as it
+                        // was unblocked before acting.
+                        behavior.unit.IsBlocked = behavior.value != 0;
                         break;
                     default:
                         break;
@@ -187,7 +190,7 @@ namespace App
         {
             /// <summary>
             /// One saved value per entry; which field it goes back to depends on kind, and Block
-            /// ignores value.
+            /// takes 1 for blocked.
             /// </summary>
             public StateChange.ChangeKind kind;
             public Unit unit;

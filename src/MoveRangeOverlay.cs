@@ -123,8 +123,8 @@ namespace App
 
                         if (BattleScene.Current.Map.InBounds(cell))
                         {
-                            // The enemy overlay marks occupied tiles too; the others skip tiles
-                            // with a unit.
+                            // The enemy overlay marks occupied tiles too; the others hide the
+                            // marker on tiles with a unit.
                             if (faction == Faction.Enemy || faction != Faction.Enemy && BattleScene.Current.FindUnitAt(cell) == null)
                             {
                                 markers[index].IsVisible = true;
@@ -135,6 +135,10 @@ namespace App
                                 markers[index].Position = position;
 
                                 markers[index].Tint = color;
+                            }
+                            else
+                            {
+                                markers[index].IsVisible = false;
                             }
                         }
                         else

@@ -67,13 +67,14 @@ namespace App
             MoveOption resultAcion = null;
             foreach (MoveOption e in d)
             {
-                // Charge of every unit is saved before the move, because the move and the later
-                // blocked-flag reset can change any unit's charge; UndoMove restores it through
-                // Commit.
+                // Charge and blocked flag of every unit are saved before the move, because the move
+                // and the later blocked-flag reset can change them for any unit; UndoMove restores
+                // them through Commit.
                 foreach (Unit f in units)
                 {
                     //行動値を記録する
                     e.Changes.Add(new MoveOption.StateChange(MoveOption.StateChange.ChangeKind.Gauge, f, f.Charge));
+                    e.Changes.Add(new MoveOption.StateChange(MoveOption.StateChange.ChangeKind.Block, f, f.IsBlocked ? 1 : 0));
                 }
 
                 //AIシュミレーションを行う
@@ -149,6 +150,7 @@ namespace App
                 foreach (Unit f in units)
                 {
                     ac.Changes.Add(new MoveOption.StateChange(MoveOption.StateChange.ChangeKind.Gauge, f, f.Charge));
+                    ac.Changes.Add(new MoveOption.StateChange(MoveOption.StateChange.ChangeKind.Block, f, f.IsBlocked ? 1 : 0));
                 }
                 ApplyMove(ac);
                 ApplySearchLimit();
@@ -177,6 +179,7 @@ namespace App
                 foreach (Unit f in units)
                 {
                     ai.Changes.Add(new MoveOption.StateChange(MoveOption.StateChange.ChangeKind.Gauge, f, f.Charge));
+                    ai.Changes.Add(new MoveOption.StateChange(MoveOption.StateChange.ChangeKind.Block, f, f.IsBlocked ? 1 : 0));
                 }
                 ApplyMove(ai);
                 ApplySearchLimit();
@@ -264,8 +267,8 @@ namespace App
                 case MoveOption.StepKind.Strike:
                     break;
             }
-            // Commit replays the recorded changes: HP, charge and blocked flag. The Defeated flag
-            // set by TakeDamage is not in the record.
+            // Commit replays the recorded changes: HP (with the Defeated flag), charge and blocked
+            // flag.
             _player.Commit();
 
             // Re-sorting puts the turn order back in step with the restored charge values.
@@ -289,13 +292,13 @@ namespace App
                 if (player.Stats.side == _subject.Stats.side)
                 {
                     // Each living ally adds up to 3 scaled by remaining HP; each living enemy
-                    // subtracts 3 times its missing fraction. Example: an enemy at 20/50 HP gives
-                    // -(1-0.4)*3 = -1.8. Defeated units add nothing.
+                    // subtracts the same. Example: an enemy at 20/50 HP gives -0.4*3 = -1.2.
+                    // Defeated units add nothing.
                     ret += ((float)player.HitPoints / (float)player.Stats.maxHitPoints) * 3.0f;
                 }
                 else
                 {
-                    ret -= ((1.0f - ((float)player.HitPoints / (float)player.Stats.maxHitPoints)) * 3.0f);
+                    ret -= ((float)player.HitPoints / (float)player.Stats.maxHitPoints) * 3.0f;
                 }
             }
 
@@ -321,12 +324,11 @@ namespace App
 
             foreach (Unit player in units)
             {
-                if (player.IsDefeated() || player.Stats.side != _player.Stats.side)
+                if (player == _player || player.IsDefeated() || player.Stats.side != _player.Stats.side)
                 {
                     continue;
                 }
-                // Distance under 2 means an ally is adjacent or on the same tile; this unit is
-                // counted too, so it finds itself at distance 0 whenever it is alive.
+                // Distance under 2 means another ally is adjacent or on the same tile.
                 int actionDiff = Directions.Distance(player.Position , _player.Position);
                 if (actionDiff < 2)
                 {
@@ -350,8 +352,9 @@ namespace App
                     TilePosition n = TilePosition.Add(pos , Directions.GetDirection(d));
                     Unit player = UnitAt(n);
                     // Excluding the unit itself matters because it still stands at its starting
-                    // tile while these options are listed.
-                    if (player != null && player != _player)
+                    // tile while these options are listed; defeated units are neither targets nor
+                    // allies.
+                    if (player != null && player != _player && !player.IsDefeated())
                     {
                         if (player.Stats.side != _player.Stats.side)
                         {

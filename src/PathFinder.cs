@@ -94,9 +94,9 @@ namespace App
             List<TilePosition> result = new List<TilePosition>(0x10);
 
             //状態定義
-            List<byte> distStep = new List<byte>(width * height);
+            List<int> distStep = new List<int>(width * height);
 
-            List<byte> needPoint = new List<byte>(width * height);
+            List<int> needPoint = new List<int>(width * height);
 
             List<byte> resultIssueDir = new List<byte>(width * height);
 
@@ -108,9 +108,8 @@ namespace App
             {
                 for (int px = 0; px < width; ++px)
                 {
-                    // Manhattan distance to the goal is stored as a byte, so it wraps once it
-                    // passes 255.
-                    needPoint.Add((byte)(Math.Abs(px - _targetMass.X) + Math.Abs(py - _targetMass.Y)));
+                    // Manhattan distance to the goal.
+                    needPoint.Add(Math.Abs(px - _targetMass.X) + Math.Abs(py - _targetMass.Y));
 
                     distStep.Add((byte)0);
 
@@ -174,7 +173,7 @@ namespace App
                     searchingList.AddLast(new LinkedListNode<TilePosition>(targetMass));
                     
                     //ステップ数を上げて追加
-                    distStep[subjndex] = (byte)(selfStep + 1);
+                    distStep[subjndex] = selfStep + 1;
  
                     //戻る方向を記録する
                     resultIssueDir[subjndex] = (byte)((d + 2) & 3);

@@ -92,7 +92,7 @@ namespace App
 		{
 			// The tile (-1, -1) places the unit off the map, so FindUnitAt never matches it.
 			State.Position = new TilePosition(-1, -1, 0);
-			mCharaChip.IsMirrored = false;
+			mCharaChip.IsVisible = false;
 		}
 
 		/// <summary>

@@ -145,6 +145,44 @@ namespace App.Tests
 			}
 		}
 
+		[Fact]
+		public void AMapWhoseLayersLeaveTilesOutLoadsDrawsAndIsReleased()
+		{
+			string path = Path.GetTempFileName();
+			File.WriteAllText(path, "<Map><layer id='0' width='2' height='2'><point x='0' y='0' priority='0'><chip id='0' height='0' flags='ridable'/></point></layer>"
+				+ "<layer id='1' width='2' height='2'><point x='1' y='1' priority='0'><chip id='0' height='1'/></point></layer></Map>");
+			BattleScene battle = new BattleScene();
+			BattleScene.Current = battle;
+			try
+			{
+				GameMap map = new GameMap(path, "Maps\\0\\Chipset.xml");
+				Assert.Equal(0, map.ExitCost(new TilePosition(1, 0, 0)));
+				SpriteRenderer.Instance.ClearQueue();
+				map.ProjectChips();
+				Assert.Equal(2, Screen.Sprites().Count);
+				map.Dispose();
+			}
+			finally
+			{
+				battle.Dispose();
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void ASpriteWithACommentInItsPatternLoadsAndDraws()
+		{
+			string path = Path.GetTempFileName();
+			File.WriteAllText(path, "<Animation><Motion id='0'><Sprite filename='place.png'/><Pattern><!-- one frame --><Set pattern='0' delay='30'/></Pattern></Motion></Animation>");
+			using (AnimatedSprite sprite = new AnimatedSprite(path, "System", "COMMENTED"))
+			{
+				SpriteRenderer.Instance.ClearQueue();
+				sprite.Update();
+				Assert.Equal(new[] { "COMMENTED0_0" }, Screen.Sprites());
+			}
+			File.Delete(path);
+		}
+
 		[Theory]
 		[InlineData("Neutral", "Human")]
 		[InlineData("Ourside", "Boss")]

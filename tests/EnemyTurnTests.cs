@@ -56,7 +56,7 @@ namespace App.Tests
 		}
 
 		[Fact]
-		public void TheSearchTakesAnOpenAttackAndLeavesTheRealUnitsAsTheyWere()
+		public void TheSearchTakesAnOpenAttackAndPutsEveryUnitBack()
 		{
 			BattleScene battle = new BattleScene();
 			BattleScene.Current = battle;
@@ -65,13 +65,49 @@ namespace App.Tests
 				// Gob1 (4,6) has the most charge, so it moves; Alice (1,6) and Bob (2,7) are in reach.
 				battle.Units[2].State.Charge = 100;
 				string before = Describe(battle.UnitStates);
+				MoveSearch search = new MoveSearch(battle.Map, battle.UnitStates);
+				// In the search's own copies a hit finishes Alice, and once she has acted too
+				// everybody is blocked, so a new round starts.
+				List<Unit> copies = battle.UnitStates.Select(u => search.UnitAt(u.Position)).ToList();
+				search.UnitAt(new TilePosition(1, 6, 0)).HitPoints = 1;
+				search.UnitAt(new TilePosition(2, 7, 0)).IsBlocked = search.UnitAt(new TilePosition(7, 0, 0)).IsBlocked = true;
+				string copiesBefore = Describe(copies);
 
-				MoveOption best = new MoveSearch(battle.Map, battle.UnitStates).BestMove();
+				MoveOption best = search.BestMove();
 
 				Assert.Equal(MoveOption.StepKind.Advance, best.Kind);
 				Assert.Contains(battle.Units.Take(2), u => u.State.Position.X == best.Target.X && u.State.Position.Y == best.Target.Y);
 				Assert.Equal(1, Directions.Distance(best.Destination, best.Target));
 				Assert.Equal(before, Describe(battle.UnitStates));
+				Assert.Equal(copiesBefore, Describe(copies));
+			}
+			finally
+			{
+				battle.Dispose();
+			}
+		}
+
+		[Fact]
+		public void MovesLeaveOutDefeatedUnitsStrikeBesideAFarAllyAndAHitRaisesTheScore()
+		{
+			BattleScene battle = new BattleScene();
+			BattleScene.Current = battle;
+			try
+			{
+				MoveSearch search = new MoveSearch(battle.Map, battle.UnitStates);
+				Unit alice = search.UnitAt(new TilePosition(1, 6, 0));
+				Unit gob1 = search.UnitAt(new TilePosition(4, 6, 0));
+				Unit gob2 = search.UnitAt(new TilePosition(7, 0, 0));
+
+				float score = search.StaticScore(gob1);
+				alice.TakeDamage(10);
+				Assert.True(search.StaticScore(gob1) > score);
+
+				alice.TakeDamage(alice.HitPoints);
+				Assert.DoesNotContain(search.GenerateMoves(gob1), m => m.Kind == MoveOption.StepKind.Advance && m.Target.X == 1 && m.Target.Y == 6);
+
+				gob1.Position = new TilePosition(7, 3, 1);
+				Assert.Contains(search.GenerateMoves(gob2), m => m.Kind == MoveOption.StepKind.Strike);
 			}
 			finally
 			{

@@ -107,6 +107,31 @@ namespace App.Tests
 			}
 		}
 
+		[Fact]
+		public void TheRangeHidesTheMarkOfATileAUnitStepsOnto()
+		{
+			ScriptedGame.EnterDataFolder();
+			BattleScene battle = new BattleScene();
+			BattleScene.Current = battle;
+			try
+			{
+				Unit bob = battle.Units[1].State;
+				bob.Position = new TilePosition(7, 7, 1);
+				using (MoveRangeOverlay range = new MoveRangeOverlay(battle.Units[0], battle.Units[0].State.Position, 3, MoveRangeOverlay.Faction.Ally))
+				{
+					range.Update();
+					int shown = range.Components13.FindComponents<AnimatedSprite>().Count(marker => marker.IsVisible);
+					bob.Position = new TilePosition(1, 5, 1);
+					range.Update();
+					Assert.Equal(shown - 1, range.Components13.FindComponents<AnimatedSprite>().Count(marker => marker.IsVisible));
+				}
+			}
+			finally
+			{
+				battle.Dispose();
+			}
+		}
+
 		/// <summary>
 		/// A cursor of range 3 from the unit's tile, moved by the keys, then X.
 		/// </summary>
