@@ -111,7 +111,7 @@ namespace App
                     // Manhattan distance to the goal.
                     needPoint.Add(Math.Abs(px - _targetMass.X) + Math.Abs(py - _targetMass.Y));
 
-                    distStep.Add((byte)0);
+                    distStep.Add(0);
 
                     resultIssueDir.Add((byte)0);
                 }
