@@ -112,8 +112,7 @@ namespace App.Tests
 		[Fact]
 		public void MinimumDelayIsTheFewestStepsToFullChargeOfThoseWhoCanAct()
 		{
-			BattleScene battle = new BattleScene();
-			try
+			ScriptedGame.InBattle(battle =>
 			{
 				Assert.Equal(10, battle.MinimumDelay());
 				battle.Units[2].State.Charge = 45;
@@ -125,11 +124,7 @@ namespace App.Tests
 					unit.State.IsBlocked = true;
 				}
 				Assert.Equal(int.MaxValue, battle.MinimumDelay());
-			}
-			finally
-			{
-				battle.Dispose();
-			}
+			});
 		}
 
 		[Fact]
@@ -151,9 +146,7 @@ namespace App.Tests
 			string path = Path.GetTempFileName();
 			File.WriteAllText(path, "<Map><layer id='0' width='2' height='2'><point x='0' y='0' priority='0'><chip id='0' height='0' flags='ridable'/></point></layer>"
 				+ "<layer id='1' width='2' height='2'><point x='1' y='1' priority='0'><chip id='0' height='1'/></point></layer></Map>");
-			BattleScene battle = new BattleScene();
-			BattleScene.Current = battle;
-			try
+			ScriptedGame.InBattle(battle =>
 			{
 				GameMap map = new GameMap(path, "Maps\\0\\Chipset.xml");
 				Assert.Equal(0, map.ExitCost(new TilePosition(1, 0, 0)));
@@ -161,12 +154,8 @@ namespace App.Tests
 				map.ProjectChips();
 				Assert.Equal(2, Screen.Sprites().Count);
 				map.Dispose();
-			}
-			finally
-			{
-				battle.Dispose();
-				File.Delete(path);
-			}
+			});
+			File.Delete(path);
 		}
 
 		[Fact]

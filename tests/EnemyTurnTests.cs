@@ -58,9 +58,7 @@ namespace App.Tests
 		[Fact]
 		public void TheSearchTakesAnOpenAttackAndPutsEveryUnitBack()
 		{
-			BattleScene battle = new BattleScene();
-			BattleScene.Current = battle;
-			try
+			ScriptedGame.InBattle(battle =>
 			{
 				// Gob1 (4,6) has the most charge, so it moves; Alice (1,6) and Bob (2,7) are in reach.
 				battle.Units[2].State.Charge = 100;
@@ -80,19 +78,13 @@ namespace App.Tests
 				Assert.Equal(1, Directions.Distance(best.Destination, best.Target));
 				Assert.Equal(before, Describe(battle.UnitStates));
 				Assert.Equal(copiesBefore, Describe(copies));
-			}
-			finally
-			{
-				battle.Dispose();
-			}
+			});
 		}
 
 		[Fact]
 		public void MovesLeaveOutDefeatedUnitsStrikeBesideAFarAllyAndAHitRaisesTheScore()
 		{
-			BattleScene battle = new BattleScene();
-			BattleScene.Current = battle;
-			try
+			ScriptedGame.InBattle(battle =>
 			{
 				MoveSearch search = new MoveSearch(battle.Map, battle.UnitStates);
 				Unit alice = search.UnitAt(new TilePosition(1, 6, 0));
@@ -108,11 +100,7 @@ namespace App.Tests
 
 				gob1.Position = new TilePosition(7, 3, 1);
 				Assert.Contains(search.GenerateMoves(gob2), m => m.Kind == MoveOption.StepKind.Strike);
-			}
-			finally
-			{
-				battle.Dispose();
-			}
+			});
 		}
 
 		static string Describe(IEnumerable<Unit> units)

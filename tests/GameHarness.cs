@@ -39,6 +39,25 @@ namespace App.Tests
 			Environment.CurrentDirectory = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
 		}
 
+		/// <summary>
+		/// Makes a battle outside the game loop, as the current one, for the action, and disposes
+		/// it afterwards.
+		/// </summary>
+		public static void InBattle(Action<BattleScene> action)
+		{
+			EnterDataFolder();
+			BattleScene battle = new BattleScene();
+			BattleScene.Current = battle;
+			try
+			{
+				action(battle);
+			}
+			finally
+			{
+				battle.Dispose();
+			}
+		}
+
 		public static void Play(SoundCue start, Func<int, bool> script)
 		{
 			Play(start, 1, script);

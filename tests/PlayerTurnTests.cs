@@ -87,10 +87,7 @@ namespace App.Tests
 		[Fact]
 		public void PickingNeedsATileCloserThanTheRangeAndTheRightOccupant()
 		{
-			ScriptedGame.EnterDataFolder();
-			BattleScene battle = new BattleScene();
-			BattleScene.Current = battle;
-			try
+			ScriptedGame.InBattle(battle =>
 			{
 				UnitEntity alice = battle.Units[0];
 				// Alice stands on (1,6), Bob on (2,7); (1,3) and (3,6) are free.
@@ -100,20 +97,13 @@ namespace App.Tests
 				Assert.Equal(MapCursorController.SelectionState.Idle, Pick(alice, MapCursorController.TargetMode.Empty, Keys.Right, Keys.Down));
 				Assert.Equal(MapCursorController.SelectionState.Idle, Pick(alice, MapCursorController.TargetMode.Enemy));
 				Assert.Equal(MapCursorController.SelectionState.Selecting, Pick(alice, MapCursorController.TargetMode.Enemy, Keys.Right, Keys.Down));
-			}
-			finally
-			{
-				battle.Dispose();
-			}
+			});
 		}
 
 		[Fact]
 		public void TheRangeHidesTheMarkOfATileAUnitStepsOnto()
 		{
-			ScriptedGame.EnterDataFolder();
-			BattleScene battle = new BattleScene();
-			BattleScene.Current = battle;
-			try
+			ScriptedGame.InBattle(battle =>
 			{
 				Unit bob = battle.Units[1].State;
 				bob.Position = new TilePosition(7, 7, 1);
@@ -125,11 +115,7 @@ namespace App.Tests
 					range.Update();
 					Assert.Equal(shown - 1, range.Components13.FindComponents<AnimatedSprite>().Count(marker => marker.IsVisible));
 				}
-			}
-			finally
-			{
-				battle.Dispose();
-			}
+			});
 		}
 
 		/// <summary>
